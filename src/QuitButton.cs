@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class QuitButton : ButtonAct
+{
+  public override void PushButton()
+  {
+    base.PushButton();
+    // Application.Quit has no effect in the editor.
+    Application.Quit();
+  }
+}

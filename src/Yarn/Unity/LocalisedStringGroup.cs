@@ -1,0 +1,11 @@
+using UnityEngine;
+
+using System;
+
+namespace Yarn.Unity {
+    [Serializable]
+    public class LocalisedStringGroup {
+        public SystemLanguage language;
+        public TextAsset[] stringFiles;
+    }
+}
