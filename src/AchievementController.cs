@@ -135,6 +135,7 @@ public class AchievementController : MonoBehaviour
         }
 
         _event.OnUpdate += CheckAchievements;
+        VariableAct.diff.OnNewYear += YearAchievementDisplay;
 
         _showAchievements = new List<SOAchiement>();
         _portraitMode = ScreenOrientation.Instance.PortraitMode;
@@ -149,6 +150,7 @@ public class AchievementController : MonoBehaviour
     private void OnDisable()
     {
         _event.OnUpdate -= CheckAchievements;
+        if (VariableAct.diff != null) VariableAct.diff.OnNewYear -= YearAchievementDisplay;
     }
 
     #endregion

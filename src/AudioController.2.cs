@@ -234,7 +234,7 @@ public class AudioController : MonoBehaviour {
     }
 
     public void PlayFeedback (iOSHapticFeedback.iOSFeedbackType type) {
-        scHaptic.Trigger (type);
+        if (hasVibration) scHaptic.Trigger (type);
     }
     string untilNode = "";
     /// <summary>
@@ -325,8 +325,9 @@ public class AudioController : MonoBehaviour {
         if (soundEvent == null) {
             return;
         }
-        // Haptics fire even if no clip plays afterwards. Entries set to None skip the haptic.
-        if (soundEvent.haptic != iOSHapticFeedback.iOSFeedbackType.None) {
+        // Haptics fire, with vibration on, even if no clip plays afterwards. Entries set to None
+        // skip the haptic.
+        if (hasVibration && soundEvent.haptic != iOSHapticFeedback.iOSFeedbackType.None) {
             scHaptic.Trigger (soundEvent.haptic);
         }
         var source = _sfxAudioSource[lastSfxId];

@@ -33,6 +33,7 @@ public class AutoTester : MonoBehaviour {
 	int nodeid = -1;
 	// Use this for initialization
 	void OnEnable () {
+		SetUp();
 	}
 
 	//write to log

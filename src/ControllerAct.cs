@@ -497,7 +497,7 @@ public class ControllerAct : MonoBehaviour {
 
                     if (persona != null) {
                         hasHighlights = true;
-                        individuals.Add(persona);
+                        activeIns.Add(persona);
                         this.scDisplay.ActivateSpot(persona, ind, high, null, false);
                         foreach (Consequence con in high.consequences) {
                             consequences.Add(con);

@@ -7,11 +7,13 @@ public class RumbleSetting : MonoBehaviour
 
   void Start()
   {
-
+    // On when the stored vibration level is above zero.
+    toggle.isOn = AudioController.Instance.GetLevel("vibration") > 0.0f;
   }
 
   public void Toggle(bool ison)
   {
-
+    AudioController.Instance.PlaySound("tap");
+    AudioController.Instance.SetLevel("vibration", ison ? 1.0f : 0.0f, true);
   }
 }

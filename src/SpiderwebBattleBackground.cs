@@ -277,6 +277,17 @@ public class SpiderwebBattleBackground : BackgroundAct
 
 	public void DecrementCounter()
 	{
+		// Each completed move costs one; at zero the arrangement is done, as with the ready button.
+		Counter--;
+		if (Counter > 0)
+		{
+			_counterObject.SetActive(true);
+			_counterText.text = _counter.ToString();
+		}
+		else
+		{
+			RearrangeReady();
+		}
 	}
 
 	void Update()

@@ -1,0 +1,8 @@
+/// <summary>
+/// Kind of an objective shown on the objectives screen.
+/// </summary>
+public enum ObjectiveType
+{
+    main,
+    side
+}
