@@ -31,10 +31,12 @@ namespace DG.Tweening
             foreach (Tween t in tweens.ToArray())
             {
                 if (!t.active || t.sequenced) continue;
-                if (t.TargetGone) { t.Kill(); continue; }
+                if (t.TargetGone) { t.DoKill(); continue; }
                 if (!t.playing) continue;
                 t.position += dt;
-                t.GoTo(t.position);
+                // As DOTween's safe mode: a tween whose getter or setter throws (a missing target) is killed.
+                try { t.GoTo(t.position); }
+                catch (System.Exception) { t.DoKill(); continue; }
                 if (t.active && t.loops >= 0 && t.position >= t.FullDuration) t.Finish();
             }
         }
@@ -46,7 +48,7 @@ namespace DG.Tweening
             foreach (Tween t in tweens.ToArray())
             {
                 if (!t.active || !ReferenceEquals(t.target, target)) continue;
-                if (kill) t.Kill(complete); else t.Complete();
+                if (kill) t.DoKill(complete); else t.Complete();
                 n++;
             }
             return n;

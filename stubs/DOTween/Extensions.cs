@@ -6,6 +6,12 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
+    public static class TweenExtensions
+    {
+        // As DOTween's extension: killing a missing tween does nothing.
+        public static void Kill(this Tween t, bool complete = false) { if (t != null) t.DoKill(complete); }
+    }
+
     public static class TweenSettingsExtensions
     {
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }

@@ -39,7 +39,7 @@ namespace DG.Tweening
             if (onComplete != null) onComplete();
         }
 
-        public void Kill(bool complete = false)
+        internal void DoKill(bool complete = false)
         {
             if (!active) return;
             if (complete) { Complete(); return; }

@@ -23,11 +23,9 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly string content;
-        readonly byte[] data;
-        public TextAsset(string text) { content = text ?? ""; data = Encoding.UTF8.GetBytes(content); }
-        internal TextAsset(string name, byte[] bytes, string text) { objectName = name; data = bytes; content = text; }
+        public TextAsset(string text) { content = text ?? ""; }
+        internal TextAsset(string name, string text) { objectName = name; content = text; }
         public string text => content;
-        public byte[] bytes => data;
         public override string ToString() => content;
     }
 
@@ -37,28 +35,24 @@ namespace UnityEngine
         public float length { get; internal set; }
     }
 
-    public class Texture : Object
+    /// <summary>A blank picture of a size.</summary>
+    public class Texture2D : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
-    {
+        public int width { get; }
+        public int height { get; }
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
     }
 
+    /// <summary>Holds a picture's name.</summary>
     public sealed class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite();
     }
 
+    /// <summary>Holds a material's name and color.</summary>
     public class Material : Object
     {
         public Color color = Color.white;
-        public Material(Material source) { if (source != null) { color = source.color; objectName = source.name; } }
     }
 
     /// <summary>Only named by a `using static` in the game.</summary>
@@ -102,7 +96,7 @@ namespace UnityEngine
             if (cache.TryGetValue(key, out var o)) return o;
             var ext = Path.GetExtension(file).ToLowerInvariant();
             var name = Path.GetFileNameWithoutExtension(file);
-            if (TextExt.Contains(ext)) o = new TextAsset(name, File.ReadAllBytes(file), File.ReadAllText(file));
+            if (TextExt.Contains(ext)) o = new TextAsset(name, File.ReadAllText(file));
             else if (AudioExt.Contains(ext)) o = new AudioClip { name = name, length = ext == ".wav" ? WavLength(file) : 0f };
             return cache[key] = o;
         }

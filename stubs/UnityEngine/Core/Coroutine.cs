@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine and yield types (UnityEngine): Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame, AsyncOperation.
+// Stand-in for Unity's coroutine and yield types (UnityEngine): Coroutine, YieldInstruction, WaitForSeconds, AsyncOperation.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -11,7 +11,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal string methodName;
-        internal bool done, endOfFrame;
+        internal bool done;
         internal int readyFrame;
         internal double resumeTime;
         internal Coroutine waitOn, child;
@@ -25,8 +25,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public class AsyncOperation : YieldInstruction
     {

@@ -90,7 +90,7 @@ namespace UnityEngine
                 SendAll("Update");
 
                 foreach (var c in coroutines.ToArray())
-                    if (!c.done && c.waitOn == null && !c.endOfFrame && frameCount >= c.readyFrame
+                    if (!c.done && c.waitOn == null && frameCount >= c.readyFrame
                         && time >= c.resumeTime - Eps) Step(c);
 
                 if (OnFrame != null)
@@ -98,8 +98,6 @@ namespace UnityEngine
                         try { a(); } catch (Exception ex) { Debug.LogException(ex); }
 
                 SendAll("LateUpdate");
-
-                foreach (var c in coroutines.Where(c => c.endOfFrame && !c.done).ToArray()) { c.endOfFrame = false; Step(c); }
 
                 FlushDestroy();
                 if (pendingScene is int scene) { pendingScene = null; LoadScene(scene); }
@@ -304,7 +302,6 @@ namespace UnityEngine
             switch (y)
             {
                 case WaitForSeconds w: c.resumeTime = time + w.seconds; break;
-                case WaitForEndOfFrame _: c.endOfFrame = true; break;
                 case Coroutine other: if (!other.done) { c.waitOn = other; other.waiters.Add(c); } break;
                 case IEnumerator e:
                     var child = StartRoutine(c.owner, e, null);

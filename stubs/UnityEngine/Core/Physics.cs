@@ -28,7 +28,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
-        public Vector2 point { get; internal set; }
         public Transform transform => collider == null ? null : collider.transform;
     }
 
@@ -43,7 +42,7 @@ namespace UnityEngine
                 var size = col is BoxCollider2D box && box.size != Vector2.zero ? box.size : ((RectTransform)col.transform).sizeDelta;
                 Vector2 centre = col.transform.position;
                 if (Mathf.Abs(origin.x - centre.x) <= size.x / 2 && Mathf.Abs(origin.y - centre.y) <= size.y / 2)
-                    return new RaycastHit2D { collider = col, point = origin };
+                    return new RaycastHit2D { collider = col };
             }
             return default;
         }

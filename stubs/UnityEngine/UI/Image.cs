@@ -7,11 +7,7 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
         public bool preserveAspect;
 
-        /// <summary>Sizes the rect to the sprite's pixel size, as Unity does; a placeholder sprite without a size leaves it as it is.</summary>
-        public void SetNativeSize()
-        {
-            if (sprite == null || sprite.rect.width <= 0 || sprite.rect.height <= 0) return;
-            rectTransform.sizeDelta = new Vector2(sprite.rect.width, sprite.rect.height);
-        }
+        /// <summary>Unity sizes the rect to the sprite's pixels; the stand-in's sprites have no pixel size, so the rect keeps its size.</summary>
+        public void SetNativeSize() { }
     }
 }
