@@ -34,6 +34,7 @@ public class AutoTester : MonoBehaviour {
 	// Use this for initialization
 	void OnEnable () {
 		SetUp();
+		StartCoroutine(Listen());
 	}
 
 	//write to log

@@ -667,8 +667,9 @@ public class DialogueAct : DialogueUIBehaviour
                                 Value val;
                                 val = VariableAct.diff.GetValue(fk);
                                 // For "$any", checkSingle stops further checks once one stock
-                                // variable passes, so the condition holds if any of the five does.
-                                if (!checkSingle || isAll)
+                                // variable passes, so the condition holds if any of the five does;
+                                // for "$all" a failed one stops them, so all five must pass.
+                                if (!checkSingle || (isAll && valid))
                                 {
                                     var val1 = val.AsNumber;
                                     switch (cond.operation)

@@ -43,6 +43,9 @@ public class GameLoad : MonoBehaviour
     /// </summary>
     private IEnumerator StartGame(bool newGame)
     {
+        // After a restart (scene reload) the static flag still says ready: the defaults set below
+        // must not be checked for achievements before the game is loaded.
+        GameSave.GameReady = false;
         _game.SetActive(true);
         VariableAct.diff.Init();
         DialogueAct.Instance.Init();

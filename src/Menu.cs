@@ -60,6 +60,8 @@ public class Menu : MonoBehaviour
     public void ShowAchievements()
     {
         ShowPanel(_achievementsPanel);
+        // The book lives on this always-active object, so its OnEnable rebuild is done here on each show.
+        AchievementBook.Instance.SetUpList(AchievementController.Instance.Achievements, ScreenOrientation.Instance.PortraitMode);
     }
 
     /// <summary>

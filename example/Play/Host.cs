@@ -95,7 +95,7 @@ public static class Host
             var image = go.GetComponent<Image>();
             if (image != null && image.enabled && image.sprite != null) line += " [" + image.sprite.name + "]";
             var text = (IShownText)go.GetComponent<TMP_Text>() ?? go.GetComponent<Text>();
-            if (text != null && !string.IsNullOrEmpty(text.ShownText)) line += " \"" + text.ShownText.Replace("\n", " ") + "\"";
+            if (text != null && ((Behaviour)text).enabled && !string.IsNullOrEmpty(text.ShownText)) line += " \"" + text.ShownText.Replace("\n", " ") + "\"";
             Engine.Print(line);
         }
     }

@@ -25,6 +25,7 @@ public static class Program
             catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException) { Console.Error.WriteLine(e.Message); }
         }
         if (SceneBuilder.AutoTest && !Engine.QuitRequested) Host.Do("wait 600");
+        Engine.ApplicationQuit();
         return 0;
     }
 }

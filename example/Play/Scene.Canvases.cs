@@ -92,7 +92,8 @@ public static partial class SceneBuilder
             Set(particles, "_" + s + "Particles", new[] { ps });
         }
         Set(back, "_particlesSeasonSet", particles);
-        Set(back, "_seasonUpdateEvent", SeasonUpdate);
+        // The one visual-update asset (shared/GAPS.md): a rebuilt farm refreshes the spots and checks that listen to it.
+        Set(back, "_seasonUpdateEvent", VisualUpdate);
 
         // Spawn areas: marker name = character or nature, x scale = radius (1: spawns on the marker).
         back.defaultSpotsParent = Obj("Areas", bt, 0, 0, 1920, 1080).transform;
@@ -206,6 +207,7 @@ public static partial class SceneBuilder
         go.GetComponent<Image>().sprite = Blank(name);
         var spot = go.GetComponent<SwitchSpot>();
         spot.variable = name;
+        spot.onSelect = Clip(handbook ? "sfx/book_open" : "sfx/door_open");
         Set(spot, "_moodSprites", Asset<SOMoodSpritesInteractables>(name + "Moods",
             ("_defaultInteractSprite", Blank(name + "_interact")),
             ("_defaultHoverSprite", Blank(name + "_hover")),
@@ -302,7 +304,8 @@ public static partial class SceneBuilder
         {
             var bg = Add<Image>("Name" + side + "Bg", box.transform, x, 140, 300, 60);
             Set(box, "_" + side.ToLower() + "NameBg", bg);
-            Set(box, "_" + side.ToLower() + "NameText", Add<TextMeshProUGUI>("Name" + side, bg.transform, 0, 0, 300, 60));
+            // TextAct never writes the centre name: the centre slot is the major's, its label fixed in the scene.
+            Set(box, "_" + side.ToLower() + "NameText", side == "Centre" ? Label("character_major", bg.transform) : Add<TextMeshProUGUI>("Name" + side, bg.transform, 0, 0, 300, 60));
         }
         Set(box, "_narratorIndicator", Add<Image>("NarratorMark", box.transform, 0, -100, 200, 20));
         Set(box, "_narratorFontColor", Color.white);

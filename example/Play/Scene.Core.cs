@@ -36,16 +36,16 @@ public static partial class SceneBuilder
         prefabs.SetActive(false);
         Prefabs = prefabs.transform;
         VisualUpdate = Asset<SOEvent>("VisualUpdate");
-        SeasonUpdate = Asset<SOEvent>("SeasonUpdate");
         Cast = new List<Individuals>();
         foreach (var (name, nature) in CastList)
         {
-            var reaction = Clip("reactions/" + nature.ToString().TrimEnd('s').Replace("none", "pig") + "_happy");
+            // Its reaction clips, one per mood its nature has: AudioController.PlayReaction picks by mood.
+            var kind = nature.ToString().TrimEnd('s').Replace("none", "pig");
             Cast.Add(new Individuals(name)
             {
                 nature = nature,
                 uniqueCharacter = name == "napoleon" || name == "major",
-                vo = reaction != null ? new List<AudioClip> { reaction } : new List<AudioClip>(),
+                vo = new[] { "happy", "angry" }.Select(m => Clip("reactions/" + kind + "_" + m)).Where(c => c != null).ToList(),
                 side = new[] { "neutral_closed", "neutral_open", "happy_closed", "happy_open", "angry_closed", "sad_closed" }
                     .Select(m => Blank(name + "_" + m)).ToList(),
             });
@@ -175,7 +175,7 @@ public static partial class SceneBuilder
         fx.AddComponent<CameraRenderTexture>();
 
         var year = Obj("Year", Game, 1700, 1000, 200, 60).AddComponent<YearLabel>();
-        year.title = Obj("YearTitle", year.transform, -60, 0).AddComponent<TextMeshProUGUI>();
+        year.title = Label("ui_year", year.transform, -60, 0);
         year.numbers = Obj("YearNumber", year.transform, 60, 0).AddComponent<TextMeshProUGUI>();
     }
 

@@ -11,7 +11,6 @@ public static partial class SceneBuilder
     public static Transform CanvasParent;
     /// <summary>The one visual-update event asset that VariableAct invokes and the spots listen to.</summary>
     public static SOEvent VisualUpdate;
-    public static SOEvent SeasonUpdate;
     public static List<Individuals> Cast;
     public static List<InteractableObjects> Objects;
 

@@ -16,18 +16,20 @@ public sealed class GameRun
     public readonly string DataDir;
 
     /// <summary>Starts the program as the README does: the scene is built and the title screen shows.</summary>
-    public GameRun(string story = null, int seed = 1, string dataDir = null)
+    public GameRun(string story = null, int seed = 1, string dataDir = null, bool auto = false)
     {
         DataDir = dataDir ?? Directory.CreateTempSubdirectory("game").FullName;
         Engine.DataPath = DataDir;
         Engine.Reset();
         // GameSave is static and gains a load handler per ControllerAct.Init: a new run starts without the last run's.
         typeof(GameSave).GetField("SaveDataEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // The table is loaded once per program: a new run reads its language again from its own PlayerPrefs.
+        typeof(Util).GetField("_loc", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         Engine.ResourcesPath = Path.Combine(Repo, "data", "Resources");
         string storyFile = Path.Combine(Repo, "data", "story.yarn");
         if (story != null) File.WriteAllText(storyFile = Path.Combine(DataDir, "story.yarn"), story);
         SceneBuilder.StoryFiles = new List<string> { storyFile };
-        SceneBuilder.AutoTest = false;
+        SceneBuilder.AutoTest = auto;
         Engine.Output = line => Out.Add(line);
         Host.Begin(seed);
     }
@@ -56,10 +58,11 @@ public sealed class GameRun
 
     public static Yarn.Value Var(string name) => VariableAct.diff.GetValue(name);
 
-    static string FindRepo()
+    /// <summary>Above the build output, or (built under another --artifacts-path) above this source file.</summary>
+    static string FindRepo([System.Runtime.CompilerServices.CallerFilePath] string source = "")
     {
         var dir = AppContext.BaseDirectory;
-        while (!File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir);
-        return dir;
+        while (dir != null && !File.Exists(Path.Combine(dir, "Game.slnx"))) dir = Path.GetDirectoryName(dir);
+        return dir ?? Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
     }
 }

@@ -176,9 +176,13 @@ namespace UnityEngine
             foreach (var c in components.ToArray()) if (c.live) Send(c, "OnApplicationPause", paused);
         }
 
+        /// <summary>The player's quit: OnApplicationQuit to all, then every object is disabled and destroyed, as Unity does.</summary>
         public static void ApplicationQuit()
         {
             foreach (var c in components.ToArray()) if (c.live) Send(c, "OnApplicationQuit");
+            inFrame = true;
+            try { foreach (var go in objects.ToArray()) if (go.transform.parentRef == null) DestroyNow(go); }
+            finally { inFrame = false; }
         }
 
         // ---------------- activation ----------------
@@ -265,8 +269,9 @@ namespace UnityEngine
 
         internal static void RequestScene(int index)
         {
+            // Outside a frame (a host command) the objects destroyed so far go first, as at a frame's end.
             if (inFrame) pendingScene = index;
-            else LoadScene(index);
+            else { FlushDestroy(); LoadScene(index); }
         }
 
         static void LoadScene(int index)
@@ -345,12 +350,12 @@ namespace UnityEngine
             keysDown.Clear(); keysHeld.Clear(); keysUp.Clear(); keysPending.Clear(); keysLast.Clear();
             for (int b = 0; b < 3; b++) { mouseHeld[b] = mouseDown[b] = mouseUp[b] = false; mousePending[b].Clear(); }
             mousePosition = Vector3.zero;
-            Screen.width = 1920; Screen.height = 1080; Screen.fullScreen = true;
             Cursor.visible = true;
             Random.InitState(0);
             Application.ClearLogHandlers();
             Resources.ClearCache();
             PlayerPrefs.Reload();
+            Screen.Restore();
             QuitRequested = false;
         }
     }

@@ -45,12 +45,25 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
-    /// <summary>A 1920x1080 display by default; the host sets it with Engine.SetScreen.</summary>
+    /// <summary>A 1920x1080 display by default; the host sets it with Engine.SetScreen. As Unity's player, the mode set
+    /// last is kept in PlayerPrefs and used again at the next start.</summary>
     public static class Screen
     {
-        public static int width { get; internal set; } = 1920;
-        public static int height { get; internal set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        const string WidthKey = "Screenmanager Resolution Width", HeightKey = "Screenmanager Resolution Height", ModeKey = "Screenmanager Fullscreen mode";
+
+        public static int width { get; internal set; }
+        public static int height { get; internal set; }
+        public static bool fullScreen { get; set; }
+
+        static Screen() { Restore(); }
+
+        /// <summary>The saved mode (Unity's FullScreenMode: 1 full screen window, 3 windowed), else 1920x1080 full screen.</summary>
+        internal static void Restore()
+        {
+            width = PlayerPrefs.GetInt(WidthKey, 1920);
+            height = PlayerPrefs.GetInt(HeightKey, 1080);
+            fullScreen = PlayerPrefs.GetInt(ModeKey, 1) != 3;
+        }
 
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
 
@@ -66,6 +79,7 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
         {
             Screen.width = width; Screen.height = height; fullScreen = fullscreen;
+            PlayerPrefs.SetInt(WidthKey, width); PlayerPrefs.SetInt(HeightKey, height); PlayerPrefs.SetInt(ModeKey, fullscreen ? 1 : 3);
         }
     }
 

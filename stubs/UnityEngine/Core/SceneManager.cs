@@ -3,7 +3,7 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        /// <summary>Loads at the end of the current frame, or at once outside a frame.</summary>
+        /// <summary>Loads at the end of the current frame, or at once outside a frame (after pending destroys).</summary>
         public static void LoadScene(int sceneBuildIndex) { Engine.RequestScene(sceneBuildIndex); }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
