@@ -30,10 +30,11 @@ public class LanguageSetting : MonoBehaviour {
     public void ApplyLang(int newlang) {
         AudioController.Instance.PlaySound("tap");
         string localesaved = Util.languages[newlang];
-        // Localisation reloads only when the choice differs from the language read at Start.
+        // Localisation reloads only when the choice differs from the language in use.
         if (localesaved != lang)
         {
             Util.ResetLoc(localesaved);
+            lang = localesaved;
         }
     }
 }

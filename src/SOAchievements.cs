@@ -35,13 +35,14 @@ public class SOAchiement : ScriptableObject
     public bool seenNotification;
 
     /// <summary>
-    /// Copies the identity, conditions and sprite but not the year gate or notification flag, and
+    /// Copies the identity, year gate, conditions and sprite but not the notification flag, and
     /// the conditions array is shared rather than duplicated.
     /// </summary>
     public SOAchiement(SOAchiement reference)
     {
         name = reference.name;
         index = reference.index;
+        availableAchievementYear = reference.availableAchievementYear;
 
         number = reference.number;
         conditions = reference.conditions;

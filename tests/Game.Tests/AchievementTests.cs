@@ -70,7 +70,8 @@ public class AchievementTests
         Assert.True(game.WaitFor("NotificationTitle: The Rebellion"));
         game.Do("key Escape", "press AchievementsButton");
         Assert.Equal("Year 1", Text("BookYear"));
-        Assert.Equal(1, Find("AchSlot1Stamp").GetComponent<Image>().color.a);      // met this run: a coloured stamp
+        var met = Find("AchSlot1Stamp").GetComponent<Image>();                        // met this run: a coloured stamp
+        Assert.True(met.enabled && met.color.a == 1 && met.sprite.name == "stamp_ach_rebellion");
         var grey = Find("AchSlot2Stamp").GetComponent<Image>();                       // met in the last run only
         Assert.True(grey.enabled && grey.color.a < 0.5f);
         Assert.False(Find("AchSlot3Stamp").GetComponent<Image>().enabled);             // not met: title only
@@ -88,11 +89,11 @@ public class AchievementTests
         var game = new GameRun(Quiet).Do("press NewGameButton", "key Escape", "press AchievementsButton");
         Assert.Equal("Year 1", Text("BookYear"));
         game.Do("press NextPageButton");
-        Assert.Equal(("Year 2", "The First Winter"), (Text("BookYear"), Text("AchSlot1Title")));
+        Assert.Equal(("Year 2", "04"), (Text("BookYear"), Text("AchSlot1Number")));
         game.Do("press NextPageButton", "press PreviousPageButton");       // past the last page: back lands on it
         Assert.Equal("Year 2", Text("BookYear"));
         game.Do("press PreviousPageButton", "press PreviousPageButton", "press NextPageButton");
-        Assert.Equal(("Year 1", "The Rebellion"), (Text("BookYear"), Text("AchSlot1Title")));
+        Assert.Equal(("Year 1", "01"), (Text("BookYear"), Text("AchSlot1Number")));
         Assert.Equal("", Text("BookDestinies"));
         game.Do("press DestiniesButton");
         Assert.Equal(("Destinies", "A Tired Horse", "II"), (Text("BookDestinies"), Text("DestinySlot2Title"), Text("DestinySlot2Number")));

@@ -17,11 +17,11 @@ public class BattleTests
         return Head + sets + "Go.\n[[" + jump + "]]\n===\n" + sample.Substring(from);
     }
 
-    /// <summary>A battle of its own on that canvas: the values, then the battle, two moves and enough steps.</summary>
+    /// <summary>A battle of its own on that canvas: the values, then the battle, two moves and a line per step (animals + 1).</summary>
     static GameRun Battle(string canvas, string sets)
     {
         var game = new GameRun(Story(sets + "<<set $humanCount to 5>>\n", "Web") +
-            "title: Web\ntags: " + canvas + " jumpOnly=1\ncolorID: 0\n---\n<<set $counter to 2>>\nDrag.*\nOne.*\nTwo.*\nThree.*\nFour.*\nDone.\n[[After]]\n===\n" +
+            "title: Web\ntags: " + canvas + " jumpOnly=1\ncolorID: 0\n---\n<<set $counter to 2>>\nDrag.*\nOne.*\nTwo.*\nThree.*\nDone.\n[[After]]\n===\n" +
             "title: After\ntags: DayCanvas jumpOnly=1\ncolorID: 0\n---\nOver.\n===\n");
         game.Do("press NewGameButton");
         Assert.True(game.ReadUntil("Counter: 2"));
@@ -124,14 +124,16 @@ public class BattleTests
     {
         var game = Battle("GridBattleCanvas", "<<set $napoleon to 0>>\n");
         var grid = Find<BattleBackgroundSetup>("GridBattleCanvas");
+        Assert.Equal(new[] { "bella", "napoleon", "rex", null, null, null }, Enumerable.Range(1, 6).Select(OnPost));
         game.Do("drag 960 700 960 700", "drag 960 700 100 100");        // napoleon back to Post2 both times
         Assert.Equal(("napoleon", 2f), (OnPost(2), grid.Counter));
-        Assert.Equal(new[] { "bella", "napoleon", "rex", null, null, null }, Enumerable.Range(1, 6).Select(OnPost));
-        game.Do("drag 1360 700 560 700");                                 // rex swaps with bella
-        Assert.Equal(("rex", "bella", 1f), (OnPost(1), OnPost(3), grid.Counter));
+        game.Do("drag 1360 700 960 700");                                 // rex swaps with napoleon, onto the strategist's post
+        Assert.Equal(("rex", "napoleon", 1f), (OnPost(2), OnPost(3), grid.Counter));
         game.Do("press ReadyButton", "wait 3");
-        Assert.Null(OnPost(2));                                           // 0 health: dead, off the board, announced first
+        Assert.Null(OnPost(3));                                           // 0 health: dead and off the board
         Assert.DoesNotContain(Object.FindObjectsOfType<BattleAnimal>(), a => a.Name == "napoleon");
-        Assert.Equal((-1, 0, 4, 5), (V("napoleonState"), V("napoleon"), V("battleStage"), V("humanCount")));
+        Assert.Equal((-1, 3, 1), (V("napoleonState"), V("rexState"), V("bellaState")));   // dead, strategist, attack
+        Assert.Equal((0, 4, 5), (V("napoleon"), V("battleStage"), V("humanCount")));
+        Assert.True(game.WaitFor("BattleLine: Done."));                  // a step for each animal, dead or alive, then stage 4
     }
 }

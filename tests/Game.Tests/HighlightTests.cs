@@ -5,13 +5,15 @@ using Xunit;
 
 public class HighlightTests
 {
-    const string Yard = @"title: EndSpyAdvance
+    const string EndSpy = @"title: EndSpyAdvance
 tags: DayCanvas revisit
 colorID: 0
 ---
 Time passes on the farm.
 ===
-title: Start
+";
+
+    const string Yard = EndSpy + @"title: Start
 tags: max DayCanvas
 colorID: 0
 ---
@@ -59,6 +61,7 @@ Done.
         var game = Start();
         game.Do("move 610 230", "wait 1");        // bella has no figure: her nature's (horses) spot
         Assert.True(game.Saw("MagnifierText: Doubt"));
+        Assert.True((new Vector3(610, 230, 0) - Display.scMagnifier.transform.position).magnitude < 1);   // the glass follows the pointer
         Assert.Equal("arrow_red", Object.FindObjectsOfType<BubbleAct>().Single(b => b.name == "bella").arrowTrans.GetComponent<UnityEngine.UI.Image>().sprite.name);
         var horses = Spot("horses");
         game.Do("click 610 230", "wait 1");
@@ -110,9 +113,29 @@ Done.
     [Fact]
     public void WithNoValidHighlightTheStoryGoesToEndSpyAdvance()
     {
-        var game = new GameRun(Yard.Replace("sheep(", "sheep,$year>3(").Replace("windmill(", "windmill,$food<1(")
-            .Replace("napoleon(", "napoleon,$handbook=1(")).Do("press NewGameButton");
+        // Without the link, the pick by tags would take Later (the jump to Empty names the story file).
+        var game = new GameRun(EndSpy + @"title: Start
+tags: max DayCanvas
+colorID: 0
+---
+[[Empty]]
+===
+title: Empty
+tags: jumpOnly=1
+colorID: 0
+---
+Nobody is about.
+-> rosa,$year>3(rosa+): Praise
+===
+title: Later
+tags: max DayCanvas
+colorID: 0
+---
+Later.
+===
+").Do("press NewGameButton");
         Assert.True(game.ReadUntil("Line: Time passes on the farm.", 8));
+        Assert.False(game.Saw("Later."));
         Assert.Equal("EndSpyAdvance", ControllerAct.diff.CurrentNode.name);
     }
 

@@ -141,6 +141,8 @@ public class MenuTests
 
         var second = new GameRun(dataDir: first.DataDir);
         Assert.True(second.Saw("ui_newgame: Nouvelle partie"));
+        second.Do("press NewGameButton", "key Escape", "set LanguageDropdown 0", "set LanguageDropdown 1");
+        Assert.Equal(("fr", "Musique"), (PlayerPrefs.GetString("lang"), Util.GetLoc("ui_music")));   // the last choice wins
         PlayerPrefs.SetString("lang", "de");                             // a language the table lacks
 
         var third = new GameRun(dataDir: first.DataDir).Do("press NewGameButton", "key Escape");

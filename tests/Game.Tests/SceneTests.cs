@@ -118,7 +118,7 @@ public class SceneTests
         Assert.True(game.ReadUntil("Line: The farm changes."));
         Assert.Equal(5, GameRun.Var("food").AsNumber);                 // a default the story leaves alone
         Assert.True(game.Saw("YearNumber: 2") && game.Saw("ui_year: Year"));
-        game.Do("key Space", "key Space", "wait 2");                   // the yearly achievements show first
+        game.Do("key Space", "key Space", "key Space", "wait 1");      // the yearly achievements show first
         Assert.Equal("windmill_spring_3", Active("windmill").GetComponent<Image>().sprite.name);
         Assert.Equal("law1_day_1", Active("law1").GetComponent<Image>().sprite.name);
         Assert.Equal(4, Active("humans").GetComponentsInChildren<Image>().Length);
