@@ -57,9 +57,7 @@ namespace DG.Tweening
         }
 
         public Tween Play() { playing = true; return this; }
-        public Tween Pause() { playing = false; return this; }
         public bool IsActive() { return active; }
-        public bool IsPlaying() { return active && playing; }
 
         internal static float Evaluate(Ease ease, float t)
         {

@@ -49,12 +49,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool GetAchievement(string name, out bool achievedFlag)
-        {
-            achievedFlag = achieved.Contains(name);
-            return true;
-        }
-
         // Sends the newly set achievements: each raises UserAchievementStored_t.
         public static bool StoreStats()
         {

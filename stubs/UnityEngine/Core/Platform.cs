@@ -8,7 +8,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => Engine.deltaTime;
-        public static float unscaledDeltaTime => Engine.FrameStep;
         public static float time => (float)Engine.time;
         public static float unscaledTime => (float)Engine.unscaledTime;
         public static float realtimeSinceStartup => (float)Engine.realtime;
