@@ -539,10 +539,12 @@ public class DialogueAct : DialogueUIBehaviour
             }
         }
 
-        curNode = nodes.Find(it => it.name == nextNode);
+        // A node that ends without a jump names no next node: the node that ran stays current.
+        var next = nodes.Find(it => it.name == nextNode);
 
-        if (curNode != null)
+        if (next != null)
         {
+            curNode = next;
             SaveBackgroundState();
             if (scControl.InitNode(curNode))
             {
@@ -630,12 +632,13 @@ public class DialogueAct : DialogueUIBehaviour
         List<int> boundsMin = new List<int>();
 
         // A link set through CreateLink beats the weighted draw whenever it names an existing
-        // node. It is not cleared here.
+        // node. It is used once.
         if (!string.IsNullOrEmpty(link))
         {
             var n = nodes.Find(it => it.name == link);
             if (n != null)
             {
+                link = null;
                 return n;
             }
         }

@@ -126,7 +126,7 @@ public class DialogueTests
     }
 
     [Fact]
-    public void ALinkSetByAPickWins()
+    public void ALinkSetByAPickWinsOnce()
     {
         var game = Play(Node("Start", "DayCanvas", "Pick one.\n-> napoleon_happy(napoleon+): [[Cheer|Linked]]"),
             Node("Near", "max", "Near line."), Node("Linked", "min", "Linked line."));
@@ -135,5 +135,17 @@ public class DialogueTests
         Assert.Equal(4, GameRun.Var("napoleon").AsNumber);
         Assert.True(game.ReadUntil("Line: Linked line."));
         Assert.False(game.Saw("Near line."));
+        Assert.True(game.ReadUntil("Line: Near line."));           // the link is used once
+        Assert.Equal(new[] { "Pick one", "Linked", "Near" }, Lines(game));
+    }
+
+    [Fact]
+    public void TheNodeThatJustRanIsNotDrawnWhileAnotherCompetes()
+    {
+        var game = Play(Node("Start", "DayCanvas", "Start line."), Node("Rone", "revisit +5", "Rone line."), Node("Rtwo", "revisit +5", "Rtwo line."));
+        for (int i = 0; i < 8; i++) game.Do("key Space", "wait 1");
+        var lines = Lines(game);
+        Assert.True(lines.Length > 6);
+        for (int i = 1; i < lines.Length; i++) Assert.NotEqual(lines[i - 1], lines[i]);
     }
 }
