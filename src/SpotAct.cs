@@ -236,6 +236,7 @@ public class SpotAct : MonoBehaviour
                 for (int i = 0; i < vars.Count; ++i)
                 {
                     affectedSpots.Add(vars[i]);
+                    vars[i].ShowEffect(consequence.val);
                 }
             }
         }

@@ -290,12 +290,13 @@ public class VariableAct : VariableStorageBehaviour
     }
 
     /// <summary>
-    /// SetValue looks observers up by the "$"-prefixed name, so register with that name. Only the
+    /// Observers are kept under the "$"-prefixed name that SetValue looks them up by. Only the
     /// first registration pushes the initial value. Later ones replace the list with a copy, so a
     /// list returned earlier by GetObserver does not see the new spot.
     /// </summary>
     public void SetObserver(SpotAct spot, string variable, Value value)
     {
+        if (!variable.StartsWith("$")) variable = "$" + variable;
         if (!observers.ContainsKey(variable))
         {
             List<SpotAct> newList = new List<SpotAct> { spot };
@@ -315,6 +316,7 @@ public class VariableAct : VariableStorageBehaviour
     /// </summary>
     public List<SpotAct> GetObserver(string var)
     {
+        if (!var.StartsWith("$")) var = "$" + var;
         return observers.ContainsKey(var) ? observers[var] : null;
     }
     

@@ -140,6 +140,9 @@ public static partial class SceneBuilder
         {
             plus = new[] { Add<ParticleSystem>("Plus", spot.transform, 0, 60, 10, 10) };
             minus = new[] { Add<ParticleSystem>("Minus", spot.transform, 0, 60, 10, 10) };
+            // A figure (MovingSpot) previews a hovered choice's consequence on particles of its own.
+            Set(spot, "_positiveParticles", Add<ParticleSystem>("PlusPreview", spot.transform, 0, 60, 10, 10));
+            Set(spot, "_negativeParticles", Add<ParticleSystem>("MinusPreview", spot.transform, 0, 60, 10, 10));
         }
         Set(spot, "_positiveFeedbackParticles", plus);
         Set(spot, "_negativeFeedbackParticles", minus);

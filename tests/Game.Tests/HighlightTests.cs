@@ -83,6 +83,18 @@ Done.
     }
 
     [Fact]
+    public void HoveringAChoicePreviewsItsConsequencesOnTheSpotsItChanges()
+    {
+        var game = Start(Yard, "Line: The yard is busy.");
+        var windmill = Spot("windmill").GetComponent<UnityEngine.UI.Image>();
+        game.Do("move 1760 490", "wait 1");
+        Assert.Equal("windmill_spring_3", windmill.sprite.name);           // windmill+ previews one step up
+        game.Do("move 380 350", "wait 1");                                  // Argue: napoleon-
+        Assert.Equal("windmill_spring_2", windmill.sprite.name);
+        Assert.True(Spot("napoleon").transform.Find("MinusPreview").GetComponent<ParticleSystem>().isPlaying);
+    }
+
+    [Fact]
     public void TheShownCharacterJoinsTheActiveListNotTheCast()
     {
         Start(Yard, "Line: The yard is busy.");

@@ -136,6 +136,17 @@ public class SceneTests
     }
 
     [Fact]
+    public void AClampedSetReachesTheSpotsObservingTheVariable()
+    {
+        var game = new GameRun("title: Start\ntags: max DayCanvas_spring\ncolorID: 0\n---\n<<set $windmill to 7>>\nThe wind rises.\n===\n");
+        SceneBuilder.Set(VariableAct.diff, "_variableMaxValues", new[] { new MaxValues("windmill", 3, 0, false, false) });
+        game.Do("press NewGameButton");
+        Assert.True(game.ReadUntil("Line: The wind rises."));
+        Assert.Equal(3, GameRun.Var("windmill").AsNumber);
+        Assert.Equal("windmill_spring_3", Active("windmill").GetComponent<Image>().sprite.name);
+    }
+
+    [Fact]
     public void ClampsByNatureAndByPartOfTheNameSkipTheVisualUpdate()
     {
         var game = new GameRun().Do("press NewGameButton");
