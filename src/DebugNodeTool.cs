@@ -62,7 +62,6 @@ public class DebugNodeTool : MonoBehaviour
         }
 
         // Do node stuff
-        ControllerAct.diff.InitNode(node);
         DialogueAct.Instance.StartNode(node.name);
     }
 }

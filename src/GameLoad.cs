@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using Yarn.Unity;
 
 /// <summary>
 /// The title screen's New game and Continue: wakes the game objects, sets the variables and nodes,
@@ -49,6 +50,8 @@ public class GameLoad : MonoBehaviour
         _game.SetActive(true);
         VariableAct.diff.Init();
         DialogueAct.Instance.Init();
+        // The Dialogue object outlives a scene reload: its runner writes to this scene's variables.
+        DialogueAct.Instance.GetComponent<DialogueRunner>().variableStorage = VariableAct.diff;
         DialogueAct.Instance.InitNodes();
         ControllerAct.diff.InGame = true;
         ControllerAct.diff.Init();

@@ -28,7 +28,10 @@ public class DebugTests
             new Condition("$food", 5, Ope.above), new Condition("$hens", 2, Ope.below), new Condition("$dogs", 1, Ope.equal),
             new Condition("$horses", 3, Ope.notequal), new Condition("sheep2to4"),
         };
+        int opened = 0;
+        ControllerAct.diff.OnNewNode += n => opened++;
         DebugNodeTool.Instance.SkipToNode(barn);
+        Assert.Equal(1, opened);                                        // the node is opened once
         Assert.Equal(new float[] { 6, 1, 1, 4, 3 }, new[] { "food", "hens", "dogs", "horses", "sheep" }.Select(v => GameRun.Var(v).AsNumber));
         Assert.Equal("Barn", ControllerAct.diff.CurrentNode.name);
         Assert.True(game.ReadUntil("Line: The hens will lay for all of us."));

@@ -115,7 +115,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void ResetAsksFirstCancelKeepsConfirmClears()
+    public void ResetAsksFirstCancelKeepsConfirmClearsForANewGame()
     {
         var game = new GameRun().Do("press NewGameButton", "key Escape", "press ResetButton");
         Assert.True(game.Saw("ConfirmLabel: Erase the saved game and start again?") && game.Saw("ConfirmNoLabel: Cancel"));
@@ -127,6 +127,9 @@ public class MenuTests
         Assert.False(SaveSystem.HasFile("GameState"));
         Assert.False(ControllerAct.diff);                                // back on the title screen
         Assert.False(Active("ContinueButton"));
+        game.Do("press NewGameButton");
+        Assert.True(game.ReadUntil("Line: Comrades, I had a dream last night."));
+        Assert.Equal(1, GameRun.Var("year").AsNumber);                  // the story's <<set>> reaches the reloaded scene
     }
 
     [Fact]
