@@ -195,6 +195,8 @@ public class AchievementController : MonoBehaviour
     {
         // Years below 1 have no yearly display.
         if (year < 1) return;
+        // A year restored from a save (before the game is ready) is not a new one.
+        if (!GameSave.GameReady) return;
         AchievementYearlyDisplay.Instance?.ShowYearlyAchievements(year, _portraitMode);
     }
 

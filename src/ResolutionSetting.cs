@@ -61,11 +61,11 @@ public class ResolutionSetting : MonoBehaviour
   public void ApplyResol()
   {
     AudioController.Instance.PlaySound("tap");
-    // Applies only a choice different from the size found at Start, and only within the list
-    // bounds.
+    // Applies only a choice different from the current one, and only within the list bounds.
     if (dropResol.value != resolid && dropResol.value >= 0 && dropResol.value < shownResol.Count)
     {
       Resolution re = shownResol[dropResol.value];
+      resolid = dropResol.value;
 
       // A refresh rate of 0 uses the overload that leaves the rate to the platform.
       if (re.refreshRate != 0)

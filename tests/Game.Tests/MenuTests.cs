@@ -115,6 +115,13 @@ public class MenuTests
     }
 
     [Fact]
+    public void AResolutionChoiceCanGoBackToTheStartingSize()
+    {
+        new GameRun().Do("press NewGameButton", "key Escape", "set ResolutionDropdown 1", "set ResolutionDropdown 0");
+        Assert.Equal((1920, 1080), (Screen.width, Screen.height));
+    }
+
+    [Fact]
     public void ResetAsksFirstCancelKeepsConfirmClearsForANewGame()
     {
         var game = new GameRun().Do("press NewGameButton", "key Escape", "press ResetButton");

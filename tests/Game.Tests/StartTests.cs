@@ -34,6 +34,7 @@ public class StartTests
         Assert.Equal(4, GameRun.Var("napoleon").AsNumber);
         Assert.True(DialogueAct.Instance.nodes.First(n => n.name == "Start").visited);
         Assert.True(second.ReadUntil("Line: The hens will lay for all of us."));
+        Assert.False(second.Saw("YearlyTitle"));                        // the restored year is not a new one
     }
 
     [Fact]

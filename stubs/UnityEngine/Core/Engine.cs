@@ -27,7 +27,7 @@ namespace UnityEngine
         [ThreadStatic] internal static GameObject constructing;
 
         // Time state (double to keep the fixed steps exact).
-        internal static double time, unscaledTime, realtime;
+        internal static double time, realtime;
         internal static float deltaTime = FrameStep, timeScale = 1f;
         internal static int frameCount;
 
@@ -106,7 +106,6 @@ namespace UnityEngine
             finally
             {
                 time += deltaTime;
-                unscaledTime += FrameStep;
                 realtime += FrameStep;
                 frameCount++;
                 inFrame = false;
@@ -346,7 +345,7 @@ namespace UnityEngine
             finally { inFrame = false; }
             objects.Clear(); components.Clear(); coroutines.Clear(); pendingDestroy.Clear(); scenes.Clear(); printed.Clear();
             pendingScene = null;
-            time = unscaledTime = realtime = 0; timeScale = 1f; deltaTime = FrameStep; frameCount = 0;
+            time = realtime = 0; timeScale = 1f; deltaTime = FrameStep; frameCount = 0;
             keysDown.Clear(); keysHeld.Clear(); keysUp.Clear(); keysPending.Clear(); keysLast.Clear();
             for (int b = 0; b < 3; b++) { mouseHeld[b] = mouseDown[b] = mouseUp[b] = false; mousePending[b].Clear(); }
             mousePosition = Vector3.zero;

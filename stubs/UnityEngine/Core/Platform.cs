@@ -9,16 +9,13 @@ namespace UnityEngine
     {
         public static float deltaTime => Engine.deltaTime;
         public static float time => (float)Engine.time;
-        public static float unscaledTime => (float)Engine.unscaledTime;
         public static float realtimeSinceStartup => (float)Engine.realtime;
-        public static int frameCount => Engine.frameCount;
         public static float timeScale { get => Engine.timeScale; set => Engine.timeScale = Math.Max(0f, value); }
     }
 
     /// <summary>Keys and mouse as the host set them for this frame.</summary>
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => Engine.keysHeld.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Engine.keysDown.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Engine.keysUp.Contains(key);
         public static bool GetMouseButton(int button) => Engine.mouseHeld[button];

@@ -35,9 +35,6 @@ namespace UnityEngine
             Engine.Refresh(gameObject);
         }
 
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-
         /// <summary>Child by name (inactive ones too); "a/b" walks a path.</summary>
         public Transform Find(string n)
         {
