@@ -282,14 +282,12 @@ public class BackgroundAct : MonoBehaviour {
             _halo.gameObject.SetActive(false);
         }
 
-        SpotAct temp = null;
         foreach (var it in allSpots)
         {
-            // Every spot with this variable is reset, but only the last match is taken out of the
-            // active list.
+            // Every spot with this variable is reset and taken out of the active list.
             if (it.variable == spot)
             {
-                temp = it; 
+                activeSpots.Remove(it);
                 it.id = -1;
                 it.individual = null;
                 it.highlight = null;
@@ -297,11 +295,6 @@ public class BackgroundAct : MonoBehaviour {
                 it.ResetCharacter(false);
                 it.ResetSpot();                
             }
-        }
-
-        if (temp != null)
-        {
-            activeSpots.Remove(temp);
         }
     }
     #endregion

@@ -144,7 +144,7 @@ public class BubbleAct : MonoBehaviour {
 	/// </summary>
 	void HideBubble() {
 		scMa.OnHideConsequence -= HideBubble;
-		tweener.Kill();
+		if (tweener != null) tweener.Kill();
 		tweener = lineTrans.DOSizeDelta(new Vector2(xsize, 0), 0.3f).OnComplete(()=>{
 			gameObject.SetActive(false);
 		});

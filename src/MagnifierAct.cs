@@ -130,6 +130,7 @@ public class MagnifierAct : MonoBehaviour
         // canvas resizes are not picked up.
         canvasize = base.transform.parent.GetComponent<RectTransform>().sizeDelta;
         magnifier = GetComponent<RectTransform>();
+        _magnifierRectTransform = GetComponent<RectTransform>();
         // Runs before portraitIm and _originalColor are assigned, so the hide path it calls must
         // not depend on them.
         SetUnactive(true);
@@ -138,7 +139,6 @@ public class MagnifierAct : MonoBehaviour
         {
             _portraitBackgroundIm = _portraitBackground.GetComponent<Image>();
         }
-        _magnifierRectTransform = GetComponent<RectTransform>();
         // Captured once as the colour that Pulse returns the ring to; changing the ring's colour
         // at runtime after this point moves no baseline.
         _originalColor = aroundGlass.GetComponent<Image>().color;
@@ -256,6 +256,8 @@ public class MagnifierAct : MonoBehaviour
             }
             if (glass != null)
             {
+                // Stops an unfinished activation, whose end would turn the glass back on.
+                glass.DOKill();
                 glass.sizeDelta = zero;
             }
             if (aroundGlass != null)
@@ -268,6 +270,7 @@ public class MagnifierAct : MonoBehaviour
         {
             // The return move waits 0.8 s so the shrink tweens play on the spot first.
             magnifier.DOAnchorPos(originalPosition, 0.3f).SetDelay(0.8f).SetEase(Ease.OutCirc);
+            glass.DOKill();
             glass.DOSizeDelta(zero, 0.5f);
             aroundGlass.DOSizeDelta(aroFin, 0.6f).SetEase(Ease.OutBack);
             aroundGlass.GetComponent<Image>().enabled = false;

@@ -333,9 +333,10 @@ public class SpotAct : MonoBehaviour
                 }
             }
 
-            // A zero value plays no particles and ends here, so IsDisplayingFeedback stays true.
+            // A zero value plays no particles and ends here.
             if (value == 0)
             {
+                IsDisplayingFeedback = false;
                 yield break;
             }
 

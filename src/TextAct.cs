@@ -96,7 +96,7 @@ public class TextAct : MonoBehaviour
             c0.a = 0;
         }
         else {
-            c0.a = 1;
+            c0.a = 255;
             targ.a = 0;
         }
 
@@ -262,12 +262,12 @@ public class TextAct : MonoBehaviour
 
         string keyName = Util.GetLoc("character_" + key);
         
-        // Forces the left slot directly. It also clears samecharacter so the portrait branch below
-        // swaps the sprite and slides it in.
+        // Forces the left slot, also in the state recorded at the end. It also clears samecharacter
+        // so the portrait branch below swaps the sprite and slides it in.
         if (mood == "box") //in case using the box without character
         {
             left = true;
-            state = States.shownLeftOnly;
+            if (nextstate == States.shownRightOnly) nextstate = States.shownLeftOnly;
             mood = "neutral";
             samecharacter = false;
         }
@@ -346,10 +346,12 @@ public class TextAct : MonoBehaviour
 
             bool wasShowing = false;
                 
-            // With no sprites the old sprite stays, and the slide still runs.
+            // With no sprites the old sprite stays, and the slide still runs; the last speaker's
+            // talk sprites are dropped so no talk animation plays.
             if (person.side.Count == 0)
             {
                 Debug.Log($"[TextAct] Not enough sprites for: {person.name}");
+                talkSprite = closedSprite = null;
             }
             else
             {
@@ -432,6 +434,7 @@ public class TextAct : MonoBehaviour
             mainText.alignment = TextAlignmentOptions.Top;
              _centreNameBg.enabled = true;
              _centreNameText.enabled = true;
+            _centreNameText.text = keyName;
             _leftNameBg.enabled = false;
             _leftNameText.enabled = false;
             _rightNameBg.enabled = false;

@@ -60,6 +60,7 @@ public class ValueSpot : SpotAct
     private bool _initialSetup = true;
 
     private IEnumerator _feedbackRoutine;
+    private IEnumerator _reduceRoutine;
     
     private Vector3 _originalPosition;
     private bool _playingFeedback;
@@ -501,7 +502,10 @@ public class ValueSpot : SpotAct
                     SetValue(new Yarn.Value(currentValue));
                 }
             }
-            StartCoroutine(ReduceValue());
+            // An update before the baseline moves restarts the feedback instead of running a second one.
+            if (_reduceRoutine != null) StopCoroutine(_reduceRoutine);
+            _reduceRoutine = ReduceValue();
+            StartCoroutine(_reduceRoutine);
         
     }
 

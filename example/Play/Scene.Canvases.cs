@@ -307,8 +307,7 @@ public static partial class SceneBuilder
         {
             var bg = Add<Image>("Name" + side + "Bg", box.transform, x, 140, 300, 60);
             Set(box, "_" + side.ToLower() + "NameBg", bg);
-            // TextAct never writes the centre name: the centre slot is the major's, its label fixed in the scene.
-            Set(box, "_" + side.ToLower() + "NameText", side == "Centre" ? Label("character_major", bg.transform) : Add<TextMeshProUGUI>("Name" + side, bg.transform, 0, 0, 300, 60));
+            Set(box, "_" + side.ToLower() + "NameText", Add<TextMeshProUGUI>("Name" + side, bg.transform, 0, 0, 300, 60));
         }
         Set(box, "_narratorIndicator", Add<Image>("NarratorMark", box.transform, 0, -100, 200, 20));
         Set(box, "_narratorFontColor", Color.white);

@@ -95,6 +95,24 @@ Done.
     }
 
     [Fact]
+    public void AZeroFeedbackEndsAndAPickBeforeTheGlassOpensLeavesItOff()
+    {
+        var game = Start(Yard, "Line: The yard is busy.");
+        var napoleon = Spot("napoleon");
+        napoleon.DisplayFeedback(0);
+        game.Do("wait 1");
+        Assert.False(napoleon.IsDisplayingFeedback);
+
+        game.Do("move 1300 470", "wait 1", "click 1300 470");              // Shear: Start again
+        Assert.True(game.ReadUntil("Line: The yard is busy."));
+        // Picks on the frame the highlights show, as the AutoTester does: before the 0.4 s opening ends.
+        ControllerAct.diff.OnSelectOverride = spots => spots.Find(s => s.variable == "napoleon").id;
+        Assert.True(game.ReadUntil("Line: Done."));
+        var glass = Display.scMagnifier;
+        Assert.False(glass.MagnifierActive || glass.insideFill.enabled || !Cursor.visible);
+    }
+
+    [Fact]
     public void TheShownCharacterJoinsTheActiveListNotTheCast()
     {
         Start(Yard, "Line: The yard is busy.");
