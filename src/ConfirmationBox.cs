@@ -58,6 +58,7 @@ public class ConfirmationBox : MonoBehaviour
     {
       return;
     }
+    isAvailable = false;
 
     // The callback runs before the slide-out starts.
     OnValid?.Invoke(true);
@@ -74,6 +75,7 @@ public class ConfirmationBox : MonoBehaviour
     {
       return;
     }
+    isAvailable = false;
 
     OnValid?.Invoke(false);
     AudioController.Instance.PlaySound("tap");

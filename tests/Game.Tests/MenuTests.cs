@@ -126,11 +126,22 @@ public class MenuTests
     {
         var game = new GameRun().Do("press NewGameButton", "key Escape", "press ResetButton");
         Assert.True(game.Saw("ConfirmLabel: Erase the saved game and start again?") && game.Saw("ConfirmNoLabel: Cancel"));
-        game.Do("press ConfirmNo");
-        Assert.True(SaveSystem.HasFile("GameState"));
-        Assert.True(Active("SettingsPanel") && !Active("ConfirmationBox"));
+        Host.Settle = 0.1f;                                              // presses quicker than the box slides
+        try
+        {
+            int from = game.Out.Count;
+            game.Do("press ConfirmNo", "press ConfirmNo", "wait 1");
+            Assert.Equal(2, game.Out.Skip(from).Count(l => l == "♪ tap"));   // one answer: the reset's tap and the box's
+            Assert.True(SaveSystem.HasFile("GameState"));
+            Assert.True(Active("SettingsPanel") && !Active("ConfirmationBox"));
 
-        game.Do("press ResetButton", "press ConfirmYes");
+            game.Do("press ResetButton", "press ConfirmYes");
+            Assert.True(SaveSystem.HasFile("GameState"));                // no answer while it slides in
+            from = game.Out.Count;
+            game.Do("wait 1", "press ConfirmYes", "press ConfirmYes", "wait 1");
+            Assert.Equal(2, game.Out.Skip(from).Count(l => l == "♪ tap"));
+        }
+        finally { Host.Settle = 1f; }
         Assert.False(SaveSystem.HasFile("GameState"));
         Assert.False(ControllerAct.diff);                                // back on the title screen
         Assert.False(Active("ContinueButton"));
