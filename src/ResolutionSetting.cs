@@ -89,6 +89,6 @@ public class ResolutionSetting : MonoBehaviour
   {
     AudioController.Instance.PlaySound("tap");
     // Keeps the current resolution and switches only the fullscreen flag.
-    Screen.SetResolution(Screen.currentResolution.width, Screen.currentResolution.height, ison);
+    Screen.SetResolution(Screen.width, Screen.height, ison);
   }
 }

@@ -61,8 +61,6 @@ namespace UnityEngine
             fullScreen = PlayerPrefs.GetInt(ModeKey, 1) != 3;
         }
 
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-
         /// <summary>The display's modes, smallest first.</summary>
         public static Resolution[] resolutions => new[]
         {
