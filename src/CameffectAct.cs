@@ -131,7 +131,7 @@ public class CameffectAct : MonoBehaviour
             yield return 0;
         }
         _intensityScale = 0;
-        // Update stops driving the volume and ambient until a new effect is chosen.
+        // Update stops driving the volume and ambient until an effect is chosen or kept.
         hasEffect = false;
 
         bool cleanup = false;
@@ -170,6 +170,9 @@ public class CameffectAct : MonoBehaviour
         //On cherche le nom exact
         if (back.Equals(_currentCanvas))
         {
+            // The same profile stays: the effect comes back on.
+            hasEffect = true;
+            _intensityScale = 1f;
             yield break;
         }
 
@@ -190,6 +193,8 @@ public class CameffectAct : MonoBehaviour
 
         if (cleanup)
         {
+            // No profile is current now, so a later return to the last one picks it again.
+            _currentCanvas = "";
             Destroy(particleSystem);
             yield break;
         }

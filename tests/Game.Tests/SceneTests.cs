@@ -79,6 +79,14 @@ public class SceneTests
         Assert.Equal("NightCanvas_winter_0", Active("Background").GetComponent<Image>().sprite.name);
         Assert.Equal("NightCanvas", SceneBuilder.Get(CameffectAct.diff, "_currentCanvas"));
         Assert.Equal("♪ ambient_night", game.Out.Last(l => l.StartsWith("♪ ambient")));
+
+        // Back to the current profile, past a canvas without one or on a plain redraw: the effect comes back on.
+        foreach (var tags in new[] { "OrchardCanvas", "NightCanvas", "DayCanvas_summer", "DayCanvas" })
+        {
+            ControllerAct.diff.InitNode(new Node("story.yarn", "Probe", tags));
+            game.Do("wait 2");
+            Assert.Equal((tags, tags != "OrchardCanvas"), (tags, (bool)SceneBuilder.Get(CameffectAct.diff, "hasEffect")));
+        }
     }
 
     [Fact]
