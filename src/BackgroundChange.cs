@@ -27,6 +27,8 @@ public class BackgroundChange : MonoBehaviour
     IEnumerator ChangeRoutine()
     {
         bool firstImage=true;
+        // With no sprites there is nothing to swap, and the loop below would never wait.
+        if (_sprites.Length == 0) yield break;
 
         while (true)
         {

@@ -85,6 +85,9 @@ public class DebugTests
         var before = slides.Select(i => i.sprite?.name).ToList();
         game.Do("wait 12");
         Assert.NotEqual(before, slides.Select(i => i.sprite?.name).ToList());          // the title slideshow moves on
+        var show = Object.FindObjectOfType<BackgroundChange>();                         // one given no sprites leaves the game running
+        SceneBuilder.Set(show, "_sprites", new Sprite[0]).gameObject.SetActive(false);
+        Assert.True(System.Threading.Tasks.Task.Run(() => { show.gameObject.SetActive(true); game.Do("wait 1"); }).Wait(10000));
 
         game.Do("press NewGameButton", "wait 2");
         ConsequenceController.Instance.ShowPositive("napoleon", 1);
