@@ -22,6 +22,8 @@ public class BackgroundChange : MonoBehaviour
         // being true for the first swap.
         _secondImage.color = new Color(_secondImage.color.r, _secondImage.color.g, _secondImage.color.b, 1f);
         _firstImage.color = new Color(_firstImage.color.r, _firstImage.color.g, _firstImage.color.b, 0f);
+        // A component enabled again keeps its routine running: it is stopped, so only one swaps.
+        StopAllCoroutines();
         StartCoroutine(ChangeRoutine());
     }
     IEnumerator ChangeRoutine()
