@@ -37,18 +37,21 @@ public class PointTransition : MonoBehaviour
     public void BarnPointTransition()
     {
         _pointPosition.localPosition = _barnPoint.localPosition;
+        StopAllCoroutines();
         StartCoroutine(ReturnToNormal(true));
     }
 
     public void FarmhouseTransition()
     {
         _pointPosition.localPosition = _farmhousePoint.localPosition;
+        StopAllCoroutines();
         StartCoroutine(ReturnToNormal(true));
     }
 
     public void FarmhouseDoorTransition()
     {
         _pointPosition.localPosition = _farmhouseDoorPoint.localPosition;
+        StopAllCoroutines();
         StartCoroutine(ReturnToNormal(false));
     }
 
