@@ -24,6 +24,8 @@ public class AlternAnimation : MonoBehaviour {
 
 	void OnDisable() {
 		StopCoroutine("AlternateAnim");
+		// The real sprite goes back, so the next enable does not capture the alternate one.
+		img.sprite = defaultSprite;
 	}
 
 	public IEnumerator AlternateAnim () {
