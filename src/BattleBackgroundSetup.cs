@@ -341,9 +341,9 @@ public class BattleBackgroundSetup : BackgroundAct
         else
         {
             _allAttackPower = VariableAct.diff.GetValue(_animalsAttack).AsNumber;
-            _humanHealth -= _allAttackPower;
+            _humanHealth = Mathf.Max(0f, _humanHealth - _allAttackPower);
             // Surviving humans are health divided by health per human, rounded. Example: 5 humans
-            // at 10 each is 50; an attack of 14 leaves 36, so 4 humans.
+            // at 10 each is 50; an attack of 14 leaves 36, so 4 humans; one of 60 leaves none.
             int newHealth = Mathf.RoundToInt(_humanHealth / _healthPerHuman);
             VariableAct.diff.SetValue(_humanCount, new Yarn.Value(newHealth));
             Debug.Log( "ANIMALS ATTACK FOR: " + _allAttackPower + " DROPPING HUMAN HEALTH TO: " + _humanHealth);
