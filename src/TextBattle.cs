@@ -10,7 +10,7 @@ public class TextBattle : TextAct {
   /// except for narrator and major, then types one character per frame.
   /// </summary>
   public override IEnumerator ShowText(string key, string mood, Individuals person, string text) {
-    char[] textChars = text.ToCharArray();
+    char[] textChars = text?.ToCharArray();
     System.Text.StringBuilder tx = new System.Text.StringBuilder();
 
     if (string.IsNullOrEmpty(text)) {
