@@ -36,11 +36,11 @@ public class SpiderBattleAnimal : MonoBehaviour
         // A value of 3 or more is healthy, 2 injured, 1 critical; zero or less sets no state and
         // keeps the healthy sprite.
         if (TEMPVALUE >= 3)
-            SetState(SpiderAnimalState.Healthy);
+            SetState(SpiderAnimalState.Healthy, false);
         else if (TEMPVALUE == 2)
-            SetState(SpiderAnimalState.Injured);
+            SetState(SpiderAnimalState.Injured, false);
         else if (TEMPVALUE == 1)
-            SetState(SpiderAnimalState.Critical);
+            SetState(SpiderAnimalState.Critical, false);
         // Starts greyed out, and an animal that is not healthy is marked as already replaced.
         Deactivate();
         Name = _animalSpec.AnimalName;
@@ -52,7 +52,7 @@ public class SpiderBattleAnimal : MonoBehaviour
         UpdateAnimalState();
     }
 
-    public void SetState(SpiderAnimalState state)
+    public void SetState(SpiderAnimalState state, bool showDamage = true)
     {
         currentState = state;
 
@@ -68,7 +68,8 @@ public class SpiderBattleAnimal : MonoBehaviour
         {
             _animalImg.sprite = _animalSpec.CritialHealthSprite;
         }
-        ShowDamage();
+        if (showDamage)
+            ShowDamage();
     }
 
     private void ShowDamage()
