@@ -117,10 +117,10 @@ public class AchievementBook : MonoBehaviour {
                 }
                 else
                 {
-                    // Entries past the number of _portraitDestiniesPositions slots go on page 1.
+                    // Entries past the number of _portraitAchievementPositions slots go on page 1.
                     // With 6 slots, the 7th entry onward all share page 1, and nothing goes past
                     // page 1.
-                    int currentPage = listPosition > _portraitDestiniesPositions.Length ? 1 : 0;
+                    int currentPage = listPosition > _portraitAchievementPositions.Length ? 1 : 0;
 
                     _achievementList.Add(new ListLink(currentAchievement.availableAchievementYear, currentPage, year - 1, currentAchievement));
 
@@ -193,17 +193,16 @@ public class AchievementBook : MonoBehaviour {
         }
 
         var portraitMode = ScreenOrientation.Instance.PortraitMode;
-        _pageNumber = page;
-        _bookPageNumber = bookPage;
         // The year title stays blank when no entry is on the requested book page.
         var year = " ";
 
-        // The position is stored before this check, so a rejected request still moves it. Stepping
-        // back from there lands on the last valid book page.
-        if (_bookPageNumber < 0 || _bookPageNumber >= _maxBookPageNumber)
+        // A rejected request leaves the position where it was.
+        if (bookPage < 0 || bookPage >= _maxBookPageNumber)
         {
             return false;
         }
+        _pageNumber = page;
+        _bookPageNumber = bookPage;
 
         foreach (ListLink currentListLink in _achievementList)
         {
@@ -255,14 +254,18 @@ public class AchievementBook : MonoBehaviour {
         {
             var positionCounter = 0;
 
-            // Landscape shows every entry of the book page whatever its Page, so a year must have
-            // no more entries than there are landscape slots.
+            // Landscape shows the entries of the book page whatever their Page, as many as there
+            // are landscape slots.
             foreach (ListLink currentListLink in _achievementList)
             {
                 if (bookPage == currentListLink.BookPage)
                 {
                     _landscapeAchievementPositions[positionCounter].GetComponent<AchievementSlot>().Achievement = currentListLink.Achievement;
                     positionCounter++;
+                    if (positionCounter >= _landscapeAchievementPositions.Length)
+                    {
+                        return true;
+                    }
                 }
             }
 

@@ -64,6 +64,8 @@ public class AchievementYearlyDisplay : MonoBehaviour
         int page = 0;
         bool nextpage;
         _achievementTransform.DOLocalMove(_showPosition, 0.5f);
+        // The key press that led here is not read as input for the first page.
+        yield return null;
 
         // Year 1 has no previous year shown here; for later years the previous year is paged
         // first, then the current one.
@@ -71,13 +73,15 @@ public class AchievementYearlyDisplay : MonoBehaviour
             DisplayYear(year - 1.0f);
 
             do {
-                // A false return means the portrait slots filled up; after a key press the same
-                // list is placed again starting at slot 6.
+                // A false return means the slots filled up; after a key press the entries past
+                // the slots are placed from the first slot, and count as the next page.
                 if (!DisplayAchievements(year - 1, page, portraitMode)) {
                     while (!GetAnyInput()) {
                         yield return null;
                     }
                     DisplayAchievements(year - 1, page, portraitMode, true);
+                    page++;
+                    yield return null;
                 }
 
                 while (!GetAnyInput()) {
@@ -112,6 +116,8 @@ public class AchievementYearlyDisplay : MonoBehaviour
                     yield return null;
                 }
                 DisplayAchievements(year, page, portraitMode, true);
+                page++;
+                yield return null;
             }
 
             while (!GetAnyInput()) {
@@ -141,13 +147,14 @@ public class AchievementYearlyDisplay : MonoBehaviour
     /// <summary>
     /// Fills the achievement slots with the achievements of the given year.
     /// </summary>
-    /// <returns>False when the portrait slots run out before all achievements are placed.</returns>
+    /// <returns>False when the slots run out before all achievements are placed.</returns>
     private bool DisplayAchievements(int year, int page, bool portraitMode, bool startatsix = false)
     {
         if (portraitMode) {
             Debug.Log("[AchievementYearlyDisplay] Achievement count stored in list: " + AchievementBook.Instance.AchievementList.Count);
 
-            int index = (startatsix ? 6 : 0);
+            // The second pass skips the entries the slots held in the first one.
+            int index = (startatsix ? -_portraitAchievementPositions.Length : 0);
 
             foreach (ListLink l in AchievementBook.Instance.AchievementList) {
                 if (year == l.Year) {
@@ -156,7 +163,7 @@ public class AchievementYearlyDisplay : MonoBehaviour
                     if (_portraitAchievementPositions.Length == index) {
                         return false;
                     }
-                    _portraitAchievementPositions[index].GetComponent<AchievementSlot>().Achievement = l.Achievement;
+                    if (index >= 0) _portraitAchievementPositions[index].GetComponent<AchievementSlot>().Achievement = l.Achievement;
                     index++;
                 }
             }
@@ -168,13 +175,15 @@ public class AchievementYearlyDisplay : MonoBehaviour
                 }
             }
         } else if (!portraitMode ) {
-            int index = 0;
+            int index = (startatsix ? -_landscapeAchievementPositions.Length : 0);
 
             foreach (ListLink l in AchievementBook.Instance.AchievementList) {
                 if (year == l.Year) {
-                    // Landscape has no overflow check; more entries for a year than landscape
-                    // slots throws an index exception.
-                    _landscapeAchievementPositions[index].GetComponent<AchievementSlot>().Achievement = l.Achievement;
+                    // As in portrait, a year with more entries than landscape slots is paged.
+                    if (_landscapeAchievementPositions.Length == index) {
+                        return false;
+                    }
+                    if (index >= 0) _landscapeAchievementPositions[index].GetComponent<AchievementSlot>().Achievement = l.Achievement;
                     index++;
                 }
             }
@@ -190,14 +199,13 @@ public class AchievementYearlyDisplay : MonoBehaviour
     }
 
     /// <summary>
-    /// Takes a float because it is called with year - 1.0f; years above 4 keep the single-space
-    /// text.
+    /// Takes a float because it is called with year - 1.0f; years above 4 show as year 4.
     /// </summary>
     private void DisplayYear(float year)
     {
         string display = " ";
 
-        switch (year) {
+        switch (year > 4.0f ? 4.0f : year) {
             case 0.0f: display = "Destinies"; break;
             case 1.0f: display = "Year One"; break;
             case 2.0f: display = "Year Two"; break;

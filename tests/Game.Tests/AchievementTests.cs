@@ -90,10 +90,10 @@ public class AchievementTests
         Assert.Equal("Year 1", Text("BookYear"));
         game.Do("press NextPageButton");
         Assert.Equal(("Year 2", "04"), (Text("BookYear"), Text("AchSlot1Number")));
-        game.Do("press NextPageButton", "press PreviousPageButton");       // past the last page: back lands on it
-        Assert.Equal("Year 2", Text("BookYear"));
-        game.Do("press PreviousPageButton", "press PreviousPageButton", "press NextPageButton");
+        game.Do("press NextPageButton", "press PreviousPageButton");       // past the last page: back shows the one before
         Assert.Equal(("Year 1", "01"), (Text("BookYear"), Text("AchSlot1Number")));
+        game.Do("press PreviousPageButton", "press NextPageButton");       // before the first page: next shows the second
+        Assert.Equal("Year 2", Text("BookYear"));
         Assert.Equal("", Text("BookDestinies"));
         game.Do("press DestiniesButton");
         Assert.Equal(("Destinies", "A Tired Horse", "II"), (Text("BookDestinies"), Text("DestinySlot2Title"), Text("DestinySlot2Number")));
@@ -102,7 +102,8 @@ public class AchievementTests
     [Fact]
     public void ANewYearShowsLastYearsAndThisYearsAchievements()
     {
-        var game = new GameRun(Story("<<set $year to 2>>\nSnow.\nThaw.")).Do("press NewGameButton");
+        var game = new GameRun(Story("Snow.\n<<set $year to 2>>\nThaw.")).Do("press NewGameButton");
+        Assert.True(game.ReadUntil("YearNumber: 2"));                        // the key that sets the year does not turn the page
         Assert.True(game.WaitFor("YearlyTitle: Year One"));
         Assert.Equal("The Rebellion", Text("YearSlot1Title"));
         Assert.False(ControllerAct.diff.InGame);
@@ -112,6 +113,28 @@ public class AchievementTests
         game.Do("key Return");
         Assert.True(ControllerAct.diff.InGame);
         Assert.Equal(1700, Find("YearlyAchievements").transform.position.y, 1);
+    }
+
+    [Fact]
+    public void AYearWithMoreAchievementsThanSlotsShowsTheRestOnASecondPage()
+    {
+        foreach (bool portrait in new[] { false, true })
+        {
+            Host.Portrait = portrait;
+            var game = new GameRun(Story("Snow.\n<<set $year to 2>>\nThaw.")).Do("press NewGameButton");
+            Host.Portrait = false;
+            var list = new[] { 0, 1, 1, 1, 1, 1, 1, 2 }.Select((year, i) => Ach("a" + i, year, ("pigs", 99, Ope.above))).ToList();
+            SceneBuilder.Set(AchievementController.Instance, "_achievements", list);
+            AchievementBook.Instance.SetUpList(list, portrait);
+            Assert.True(game.ReadUntil("YearNumber: 2"));
+            Assert.Equal(("Year One", "a1", "a4"), (Text("YearlyTitle"), Text("YearSlot1Number"), Text("YearSlot4Number")));
+            game.Do("key Return");                                        // four slots: the fifth and sixth follow
+            Assert.Equal(("Year One", "a5", "a6", " "), (Text("YearlyTitle"), Text("YearSlot1Number"), Text("YearSlot2Number"), Text("YearSlot3Number")));
+            game.Do("key Return");
+            Assert.Equal(("Year Two", "a7"), (Text("YearlyTitle"), Text("YearSlot1Number")));
+            game.Do("key Return");
+            Assert.True(ControllerAct.diff.InGame);
+        }
     }
 
     [Fact]
