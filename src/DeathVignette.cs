@@ -44,6 +44,7 @@ public class DeathVignette : MonoBehaviour
     isVisible = endSc.gameoverMet.name.Contains(endScriptable.node);
 
     thumbImg.sprite = endScriptable.deathImg;
+    isVignetteShown = false;
 
     if (isVisible)
     {
@@ -66,7 +67,9 @@ public class DeathVignette : MonoBehaviour
             thumbBackground.color = greyColBack;
         }
       vignetteImg.sprite = endScriptable.deathImg;
+      vignetteImg.enabled = true;
       vignetteTitle.text = Util.GetLoc(endScriptable.lockey);
+      vignetteTitle.enabled = true;
       vignetteTxt.enabled = false;
       thumbQuestion.enabled = false;
       thumbImg.color = Color.white;
@@ -89,7 +92,8 @@ public class DeathVignette : MonoBehaviour
   /// </summary>
   public void OnInteract()
   {
-    // Each call flips the vignette and fades the thumbnail between white and grey.
+    // Each call flips the vignette and fades the thumbnail between white and grey (red for the
+    // ending just reached).
     if (!isVignetteShown)
     {
       thumbBackground.DOColor(whiteColBack, 0.5f);
@@ -98,7 +102,7 @@ public class DeathVignette : MonoBehaviour
     }
     else
     {
-      thumbBackground.DOColor(greyColBack, 0.5f);
+      thumbBackground.DOColor(endSc.currentNodeName == endScriptable.node ? redColBack : greyColBack, 0.5f);
       vignette.SetActive(false);
       isVignetteShown = false;
     }
