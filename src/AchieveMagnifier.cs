@@ -20,6 +20,7 @@ public class AchieveMagnifier : MonoBehaviour {
 
 	void OnDisable() {
 		isEnabled = false;
+		transform.parent.GetComponent<AchievementBook>().OnSwitchPage -= HideGlass;
 		HideGlass();
 	}
 
@@ -38,8 +39,8 @@ public class AchieveMagnifier : MonoBehaviour {
 		textTrans.anchoredPosition = new Vector2(0, -250);
 		text.text = "";
 		isEnabled = true;
-		// Subscribed on every enable, while UnLoad removes only the menu handler; the page-switch
-		// handler stays attached.
+		// Subscribed on every enable; UnLoad removes the menu handler, OnDisable the page-switch
+		// handler.
 		transform.parent.GetComponent<Menu>().OnHideMenu += UnLoad;
 		transform.parent.GetComponent<AchievementBook>().OnSwitchPage += HideGlass;
 	}

@@ -62,9 +62,10 @@ public class YearLabel : MonoBehaviour
 
         numbers.text = nb.ToString();
 
-        // A zero-length fade sets alpha to 0 at once, so ShowYear fades in from transparent.
-        numbers.DOFade(0.0f, 0.0f);
-        title.DOFade(0.0f, 0.0f);
+        // A zero-length fade completed at once sets alpha to 0 before ShowYear's kill, so ShowYear
+        // fades in from transparent.
+        numbers.DOFade(0.0f, 0.0f).Complete();
+        title.DOFade(0.0f, 0.0f).Complete();
 
         ShowYear();
 
