@@ -139,8 +139,6 @@ public class AutoTester : MonoBehaviour {
 	}
 
 	void EndReached(string t) {
-		// An end counts only while input is allowed.
-		if (!input) return;
 		if (writing) WriteLine("Successfully reached an end!");
 		Restart("EndReached");
 	}

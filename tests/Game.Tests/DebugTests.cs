@@ -57,6 +57,19 @@ public class DebugTests
     }
 
     [Fact]
+    public void WithItsInputOffTheTesterStillWritesItsLogAtAnEnding()
+    {
+        var game = new GameRun("title: Start\ntags: DayCanvas\ncolorID: 0\n---\nThe fields are quiet.\nThe farm falls silent.~\n===\n", auto: true);
+        Object.FindObjectOfType<AutoTester>().autoInput = false;        // a player plays while the tester logs
+        game.Do("wait 4", "press NewGameButton");
+        Assert.True(game.ReadUntil("Line: The fields are quiet."));
+        game.Do("wait 1", "key Space", "wait 2");
+        var text = File.ReadAllText(Directory.GetFiles(game.DataDir, "Test_EndReached_*.txt").Single());
+        Assert.Contains("Opening node 1, Start", text);
+        Assert.Contains("Successfully reached an end!", text);
+    }
+
+    [Fact]
     public void TesterKeysStepThroughTheNodes()
     {
         var game = new GameRun(auto: true).Do("wait 4");
