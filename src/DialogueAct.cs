@@ -672,7 +672,7 @@ public class DialogueAct : DialogueUIBehaviour
                                 // For "$any", checkSingle stops further checks once one stock
                                 // variable passes, so the condition holds if any of the five does;
                                 // for "$all" a failed one stops them, so all five must pass.
-                                if (!checkSingle || (isAll && valid))
+                                if (isAll ? valid : !checkSingle)
                                 {
                                     var val1 = val.AsNumber;
                                     switch (cond.operation)

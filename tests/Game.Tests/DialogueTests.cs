@@ -97,17 +97,17 @@ public class DialogueTests
     [Fact]
     public void PicksFollowConditionsWeightsAndVisits()
     {
-        var game = Play(Node("Start", "DayCanvas", "<<set $pigs to 5>>\n<<set $hens to 1>>\nStart line."),
+        var game = Play(Node("Start", "DayCanvas", "<<set $pigs to 5>>\n<<set $horses to 1>>\nStart line."),
             Node("AnyNode", "max $any>4", "Any line."), Node("AllNode", "max $all>2", "All line."), Node("Never", "max !Start", "Never line."),
             Node("Weighted", "+5", "Weighted line."), Node("Light", "min", "Light line."));
-        // max wins; $any: the pigs are above 4; $all fails on the hens; !Start once Start ran; +5 beats min;
+        // max wins; $any: the pigs are above 4; $all fails on the horses, the first; !Start once Start ran; +5 beats min;
         // then Light and EndSpyAdvance both weigh 0: no pick, EndSpyAdvance.
         Assert.True(game.ReadUntil("Line: Time passes"));
         Assert.Equal(new[] { "Start", "Any", "Weighted", "Time passes on the farm" }, Lines(game));
         game.Do("key Space", "wait 2");
         Assert.Equal("EndSpyAdvance", Current.name);              // the revisit tag keeps it pickable
         Assert.False(Current.visited);
-        VariableAct.diff.SetValue("hens", new Yarn.Value(3));
+        VariableAct.diff.SetValue("horses", new Yarn.Value(3));
         Assert.True(game.ReadUntil("Line: All line."));           // all five above 2 now
     }
 
