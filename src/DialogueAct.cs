@@ -142,7 +142,7 @@ public class Node
             foreach (var c in tags)
             {
                 var curr = c.Trim();
-                if (!string.IsNullOrEmpty(curr))
+                if (curr.Length > 1)
                 {
                     // Weight markers read by PickANode: -1 means pick immediately, and -10000
                     // clamps to zero.

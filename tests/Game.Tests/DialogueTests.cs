@@ -117,10 +117,13 @@ public class DialogueTests
     [Fact]
     public void OnlyNodesOfTheSameFileAndASoleMinNodeArePicked()
     {
-        var game = Play(Node("Start", "DayCanvas", "Start line."), Node("Elsewhere", "max", "Elsewhere line."), Node("Light", "min", "Light line."));
-        foreach (var n in DialogueAct.Instance.nodes.Where(n => n.name == "Elsewhere" || n.name == "EndSpyAdvance")) n.textFileName = "other.yarn";
-        // Elsewhere (max) is of another file; Light (min) is then the sole candidate; after it nothing is
-        // valid: EndSpyAdvance, from any file.
+        var game = new GameRun(Node("Start", "DayCanvas", "Start line.") + Node("Light", "min", "Light line.") + Spy);
+        var runner = DialogueAct.Instance.GetComponent<Yarn.Unity.DialogueRunner>();
+        runner.sourceText = runner.sourceText.Append(new TextAsset("{ \"title\": \"Elsewhere\", \"tags\": \"max A\" }") { name = "other.json" }).ToArray();
+        game.Do("press NewGameButton");
+        foreach (var n in DialogueAct.Instance.nodes.Where(n => n.name == "EndSpyAdvance")) n.textFileName = "other.json";
+        // Elsewhere (max, and a one-character tag that is dropped) is of another file; Light (min) is then the
+        // sole candidate; after it nothing is valid: EndSpyAdvance, from any file.
         Assert.True(game.ReadUntil("Line: Time passes"));
         Assert.Equal(new[] { "Start", "Light", "Time passes on the farm" }, Lines(game));
     }
