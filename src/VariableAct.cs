@@ -98,7 +98,7 @@ public class VariableAct : VariableStorageBehaviour
         }
     }
 
-    [HideInInspector] public string RevisitTag => _revisitTag;
+    public string RevisitTag => _revisitTag;
 
     public void Init()
     {
