@@ -52,8 +52,8 @@ public class DebugNodeTool : MonoBehaviour
 
                     case Ope.between:
                         // Treats the range as threshold inclusive to secondval exclusive, and
-                        // moves any value outside it to threshold + 1.
-                        if (currVal < passThreshold || currVal >= c.secondval) currVal = passThreshold + 1;
+                        // moves any value outside it to threshold.
+                        if (currVal < passThreshold || currVal >= c.secondval) currVal = passThreshold;
                         break;
                 }
                 // Every guarded variable is written back, changed or not, before the node starts.

@@ -32,7 +32,7 @@ public class DebugTests
         ControllerAct.diff.OnNewNode += n => opened++;
         DebugNodeTool.Instance.SkipToNode(barn);
         Assert.Equal(1, opened);                                        // the node is opened once
-        Assert.Equal(new float[] { 6, 1, 1, 4, 3 }, new[] { "food", "hens", "dogs", "horses", "sheep" }.Select(v => GameRun.Var(v).AsNumber));
+        Assert.Equal(new float[] { 6, 1, 1, 4, 2 }, new[] { "food", "hens", "dogs", "horses", "sheep" }.Select(v => GameRun.Var(v).AsNumber));
         Assert.Equal("Barn", ControllerAct.diff.CurrentNode.name);
         Assert.True(game.ReadUntil("Line: The hens will lay for all of us."));
     }
