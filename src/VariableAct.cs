@@ -167,7 +167,7 @@ public class VariableAct : VariableStorageBehaviour
         if (nameNoDollar == _humanCountTag)
         {
             BattleHumanCountSet = true;
-            variables[_humanCountTag] = new Value(value);
+            variables[variableName] = new Value(value);
             SpiderwebBattleBackground.Instance?.HumanRoundNumber(value.AsNumber);
         }
         
