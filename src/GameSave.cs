@@ -46,9 +46,7 @@ public class SaveData
 
         foreach (var Var in VariableAct.diff.Variables)
         {
-            // Variable values are cast to int, so fractional story numbers are truncated on save
-            // (2.7 is stored as 2).
-            variables.Add(new VariableSave(Var.Key, (int)(Var.Value.AsNumber)));
+            variables.Add(new VariableSave(Var.Key, Var.Value));
         }
 
     }
@@ -125,8 +123,8 @@ public static class GameSave
                 foreach (VariableSave var in _saveData.variables)
                 {
                     // Restored values are written back through the variable store before nodes are
-                    // reset, so the stored numbers are in place before dialogue nodes are rebuilt.
-                    VariableAct.diff.SetValue(var.name, new Value(var.value));
+                    // reset, so the stored values are in place before dialogue nodes are rebuilt.
+                    VariableAct.diff.SetValue(var.name, new Value(var.type == Value.Type.String ? var.text : var.type == Value.Type.Bool ? var.value != 0 : (object)var.value));
                 }
 
 

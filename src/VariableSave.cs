@@ -1,15 +1,20 @@
 /// <summary>
-/// Saved value of one story variable, stored as a whole number.
+/// Saved value of one story variable: its number, its text and its type, so a fraction, a text or a
+/// true/false value loads as it was.
 /// </summary>
 [System.Serializable]
 public class VariableSave
 {
     public string name;
-    public int value;
+    public float value;
+    public string text;
+    public Yarn.Value.Type type;
 
-    public VariableSave(string name, int value)
+    public VariableSave(string name, Yarn.Value value)
     {
         this.name = name;
-        this.value = value;
+        this.value = value.AsNumber;
+        text = value.AsString;
+        type = value.type;
     }
 }
