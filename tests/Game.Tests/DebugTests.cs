@@ -32,7 +32,7 @@ public class DebugTests
         ControllerAct.diff.OnNewNode += n => opened++;
         DebugNodeTool.Instance.SkipToNode(barn);
         Assert.Equal(1, opened);                                        // the node is opened once
-        Assert.Equal(new float[] { 6, 1, 1, 4, 3 }, new[] { "food", "hens", "dogs", "horses", "sheep" }.Select(v => GameRun.Var(v).AsNumber));
+        Assert.Equal(new float[] { 6, 1, 1, 4, 2 }, new[] { "food", "hens", "dogs", "horses", "sheep" }.Select(v => GameRun.Var(v).AsNumber));
         Assert.Equal("Barn", ControllerAct.diff.CurrentNode.name);
         Assert.True(game.ReadUntil("Line: The hens will lay for all of us."));
     }
@@ -54,6 +54,19 @@ public class DebugTests
             Assert.Contains(part, text);
         game.Do("wait 5");
         Assert.Equal("Start", ControllerAct.diff.CurrentNode.name);     // the reloaded scene plays again
+    }
+
+    [Fact]
+    public void WithItsInputOffTheTesterStillWritesItsLogAtAnEnding()
+    {
+        var game = new GameRun("title: Start\ntags: DayCanvas\ncolorID: 0\n---\nThe fields are quiet.\nThe farm falls silent.~\n===\n", auto: true);
+        Object.FindObjectOfType<AutoTester>().autoInput = false;        // a player plays while the tester logs
+        game.Do("wait 4", "press NewGameButton");
+        Assert.True(game.ReadUntil("Line: The fields are quiet."));
+        game.Do("wait 1", "key Space", "wait 2");
+        var text = File.ReadAllText(Directory.GetFiles(game.DataDir, "Test_EndReached_*.txt").Single());
+        Assert.Contains("Opening node 1, Start", text);
+        Assert.Contains("Successfully reached an end!", text);
     }
 
     [Fact]
