@@ -143,10 +143,10 @@ public class AudioController : MonoBehaviour {
         _voClips = new List<AudioClip> (_vo);
         _voQueClips = new List<AudioClip> ();
 
-        StartCoroutine (iw ());
+        StartCoroutine (WaitForController ());
 
-        // Started by string name so iw can stop it by the same name; StopCoroutine(string) only
-        // works for coroutines started this way.
+        // Started by string name so WaitForController can stop it by the same name;
+        // StopCoroutine(string) only works for coroutines started this way.
         StartCoroutine ("PlayBeasts");
     }
 
@@ -154,7 +154,7 @@ public class AudioController : MonoBehaviour {
     /// Waits each frame until the dialogue controller exists, then cuts the intro lines, hooks node
     /// changes, and resumes the saved track or falls back to seasonal music.
     /// </summary>
-    System.Collections.IEnumerator iw () {
+    System.Collections.IEnumerator WaitForController () {
         while (ControllerAct.diff == null) {
             yield return 0;
         }
@@ -358,13 +358,13 @@ public class AudioController : MonoBehaviour {
     /// <summary>
     /// Play character voice actors
     /// </summary>
-    public void PlayVO (string canvasName) {
-        if (_currentNodeName != canvasName) {
+    public void PlayVO (string nodeName) {
+        if (_currentNodeName != nodeName) {
             _voIndex = 0;
             _voQueClips.Clear ();
             _voAudioSource.Stop ();
-            _currentNodeName = canvasName;
-            var toFind = canvasName + "_";
+            _currentNodeName = nodeName;
+            var toFind = nodeName + "_";
             var matchNames = _voClips.FindAll (it => it.name.StartsWith (toFind));
 
             // No match leaves the queue empty with the name already recorded, so later calls with
