@@ -145,7 +145,7 @@ public class CameffectAct : MonoBehaviour
 
 
         //Saison fix
-        if (back == "DayCanvas")
+        if (back == ControllerAct.DAY_CANVAS_NAME)
         {
             switch (ControllerAct.diff.CurrentSeason)
             {

@@ -241,7 +241,7 @@ public class DialogueAct : DialogueUIBehaviour
 
     [SerializeField] private bool _onStartResetText;
 
-    [SerializeField] private string _defaultCanvas = "DayCanvas";
+    [SerializeField] private string _defaultCanvas = ControllerAct.DAY_CANVAS_NAME;
 
     public List<Node> nodes;
 

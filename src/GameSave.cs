@@ -16,7 +16,7 @@ public class SaveData
     public MetAchievement achievements;
 
     public float gameVersion;
-    public string background = "DayCanvas";
+    public string background = ControllerAct.DAY_CANVAS_NAME;
     public Season season = Season.Spring;
 
     /// <summary>
