@@ -71,7 +71,7 @@ public class ControllerAct : MonoBehaviour {
     public static ControllerAct diff {
         get {
             if (_diff == null)
-                _diff = FindObjectOfType<ControllerAct>() as ControllerAct;
+                _diff = FindObjectOfType<ControllerAct>();
             return _diff;
         }
     }

@@ -786,7 +786,7 @@ public class DialogueAct : DialogueUIBehaviour
     public void ResetNodes()
     {
         // Only the flags are reset. Variables set to true on completion keep their values.
-        foreach (var xp in nodes) { xp.visited = false; }
+        foreach (var node in nodes) { node.visited = false; }
     }
 
     public override IEnumerator RunCommand(Command command)

@@ -113,9 +113,9 @@ public class VariableAct : VariableStorageBehaviour
         // Clear also drops every observer, so observers must register again after a reset.
         Clear();
 
-        foreach (SOTrackVariable varName in _defaultVariables)
+        foreach (SOTrackVariable defaultVariable in _defaultVariables)
         {
-            SetValue("$"+varName.name, new Value(varName.value));
+            SetValue("$"+defaultVariable.name, new Value(defaultVariable.value));
         }
     }
 
@@ -272,10 +272,10 @@ public class VariableAct : VariableStorageBehaviour
 
     private void SetObserverValue(string variable, float value)
     {
-        List<SpotAct> maxList = observers[variable];
-        for (int i = 0; i < maxList.Count; i++)
+        List<SpotAct> observerList = observers[variable];
+        for (int i = 0; i < observerList.Count; i++)
         {
-            maxList[i].SetValue(new Value(value));
+            observerList[i].SetValue(new Value(value));
         }
     }
 
