@@ -226,11 +226,11 @@ public class BackgroundAct : MonoBehaviour {
         }
     }
 
-    public virtual void FeedbackSpot(InteractableObjects individual, float value)
+    public virtual void FeedbackSpot(InteractableObjects interactableObject, float value)
     {
-        if (individual == null) { return; }
+        if (interactableObject == null) { return; }
         
-        var sc = allSpots.FindAll(it => it.variable == individual.name && it.isInteractable);
+        var sc = allSpots.FindAll(it => it.variable == interactableObject.name && it.isInteractable);
         
         if (sc.Count > 0)
         {
@@ -399,9 +399,9 @@ public class BackgroundAct : MonoBehaviour {
                 }
                 else
                 {
-                    int temp1 = tempSpot.id;
+                    int selectedId = tempSpot.id;
                     tempSpot = null;
-                    return temp1;
+                    return selectedId;
                 }
             }
             else if(tempSpot.IsHandbook & handbook)

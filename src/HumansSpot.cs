@@ -26,26 +26,26 @@ public class HumansSpot : MonoBehaviour
     public void VisualUpdate()
     {
         // Rounded humanCount picks how many icons stay visible: 0→0, 1→1, 2→4, 3→6, 4→9, 5→11. Any
-        // other count leaves hide at 0 and hides all.
+        // other count leaves visibleCount at 0 and hides all.
         int count = Mathf.RoundToInt(VariableAct.diff.GetValue("humanCount").AsNumber);
-        int hide = 0;
+        int visibleCount = 0;
         switch (count)
         {
             case 0:
             case 1:
-                hide = count;
+                visibleCount = count;
                 break;
             case 2:
-                hide = 4;
+                visibleCount = 4;
                 break;
             case 3:
-                hide = 6;
+                visibleCount = 6;
                 break;
             case 4:
-                hide = 9;
+                visibleCount = 9;
                 break;
             case 5:
-                hide = 11;
+                visibleCount = 11;
                 break;
             default:
                 break;
@@ -58,7 +58,7 @@ public class HumansSpot : MonoBehaviour
             humans[i].GetComponent<UnityEngine.UI.Image>().DOKill();
             // The icon must be active for its fade tween to run.
             humans[i].SetActive(true);
-            if (i < hide)
+            if (i < visibleCount)
             {
 
                 humans[i].SetActive(true);

@@ -284,8 +284,8 @@ public class TextAct : MonoBehaviour
             {
                 // Expects underscore-separated sprite names with the mood in the second part. A
                 // name with no underscore throws here.
-                string[] previousAct = previous.sprite.name.Split('_');
-                List<Sprite> s = lastPerson.side.FindAll(x => x.name.Contains(previousAct[1]));
+                string[] previousName = previous.sprite.name.Split('_');
+                List<Sprite> s = lastPerson.side.FindAll(x => x.name.Contains(previousName[1]));
                 Sprite closed = s == null ? lastPerson.side[0] : s.Find(x => x.name.Contains("closed"));
                 // Falls back to the first mood match, then to the first side sprite.
                 previous.sprite = closed != null ? closed : (s.Count > 0 ? s[0] : lastPerson.side[0]);
@@ -375,21 +375,20 @@ public class TextAct : MonoBehaviour
             }
 
             
-            Vector2 finalPos = target.rectTransform.anchoredPosition;
-            Vector2 startPos = new Vector2(x, showPortY);
+            Vector2 startPos = target.rectTransform.anchoredPosition;
+            Vector2 endPos = new Vector2(x, showPortY);
 
             if (!wasShowing)
             {
-                finalPos.x = x;
-                finalPos.y = hidePortY;
+                startPos.x = x;
+                startPos.y = hidePortY;
             }
             
-            // The lerp runs from finalPos to startPos, so (x, showPortY) is where the portrait
-            // ends.
+            // The portrait ends at (x, showPortY).
             while (t < 1f)
             {
                 t += Time.deltaTime / 0.2f;
-                Vector2 pos = Vector2.Lerp(finalPos, startPos, t);
+                Vector2 pos = Vector2.Lerp(startPos, endPos, t);
                 target.rectTransform.anchoredPosition = pos;
                 yield return null;
             }
