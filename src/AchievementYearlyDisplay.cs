@@ -148,13 +148,13 @@ public class AchievementYearlyDisplay : MonoBehaviour
     /// Fills the achievement slots with the achievements of the given year.
     /// </summary>
     /// <returns>False when the slots run out before all achievements are placed.</returns>
-    private bool DisplayAchievements(int year, int page, bool portraitMode, bool startatsix = false)
+    private bool DisplayAchievements(int year, int page, bool portraitMode, bool secondPass = false)
     {
         if (portraitMode) {
             Debug.Log("[AchievementYearlyDisplay] Achievement count stored in list: " + AchievementBook.Instance.AchievementList.Count);
 
             // The second pass skips the entries the slots held in the first one.
-            int index = (startatsix ? -_portraitAchievementPositions.Length : 0);
+            int index = (secondPass ? -_portraitAchievementPositions.Length : 0);
 
             foreach (ListLink l in AchievementBook.Instance.AchievementList) {
                 if (year == l.Year) {
@@ -175,7 +175,7 @@ public class AchievementYearlyDisplay : MonoBehaviour
                 }
             }
         } else if (!portraitMode ) {
-            int index = (startatsix ? -_landscapeAchievementPositions.Length : 0);
+            int index = (secondPass ? -_landscapeAchievementPositions.Length : 0);
 
             foreach (ListLink l in AchievementBook.Instance.AchievementList) {
                 if (year == l.Year) {
