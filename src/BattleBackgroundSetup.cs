@@ -112,7 +112,7 @@ public class BattleBackgroundSetup : BackgroundAct
         }
 
         // Only clears the stored attack power; the move count is left as set above.
-        ResetCounter();
+        ResetAttackPower();
     }
 
     public void IncrementCounter()
@@ -344,10 +344,10 @@ public class BattleBackgroundSetup : BackgroundAct
             _humanHealth = Mathf.Max(0f, _humanHealth - _allAttackPower);
             // Surviving humans are health divided by health per human, rounded. Example: 5 humans
             // at 10 each is 50; an attack of 14 leaves 36, so 4 humans; one of 60 leaves none.
-            int newHealth = Mathf.RoundToInt(_humanHealth / _healthPerHuman);
-            VariableAct.diff.SetValue(_humanCount, new Yarn.Value(newHealth));
+            int humansAlive = Mathf.RoundToInt(_humanHealth / _healthPerHuman);
+            VariableAct.diff.SetValue(_humanCount, new Yarn.Value(humansAlive));
             Debug.Log( "ANIMALS ATTACK FOR: " + _allAttackPower + " DROPPING HUMAN HEALTH TO: " + _humanHealth);
-            _humanHealthText.text = "Humans Alive: " + newHealth.ToString();
+            _humanHealthText.text = "Humans Alive: " + humansAlive.ToString();
             VariableAct.diff.SetValue(_battleStage, new Yarn.Value(4));
             // Restart halts further steps until a new counter is set through the dialogue.
             _restart = true;
@@ -390,7 +390,7 @@ public class BattleBackgroundSetup : BackgroundAct
         ApplyDamage();
     }
 
-    private void ResetCounter()
+    private void ResetAttackPower()
     {
         _allAttackPower = 0;
     }

@@ -32,14 +32,14 @@ public class SpiderBattleAnimal : MonoBehaviour
     public void Awake()
     {
         _animalImg.sprite = _animalSpec.HealthySprite;
-        float TEMPVALUE = VariableAct.diff.GetValue(_animalSpec.AnimalName).AsNumber;
+        float health = VariableAct.diff.GetValue(_animalSpec.AnimalName).AsNumber;
         // A value of 3 or more is healthy, 2 injured, 1 critical; zero or less sets no state and
         // keeps the healthy sprite.
-        if (TEMPVALUE >= 3)
+        if (health >= 3)
             SetState(SpiderAnimalState.Healthy, false);
-        else if (TEMPVALUE == 2)
+        else if (health == 2)
             SetState(SpiderAnimalState.Injured, false);
-        else if (TEMPVALUE == 1)
+        else if (health == 1)
             SetState(SpiderAnimalState.Critical, false);
         // Starts greyed out, and an animal that is not healthy is marked as already replaced.
         Deactivate();

@@ -168,7 +168,7 @@ public class SpiderwebBattleBackground : BackgroundAct
 			Debug.Log("Count of available spots: " + _availableSpots.Count);
 			// Spots that received a tutorial animal are removed from this copy; the copy then
 			// replaces the available list.
-			List<SpiderBattleSpot> callout = new List<SpiderBattleSpot>(_availableSpots);
+			List<SpiderBattleSpot> remainingSpots = new List<SpiderBattleSpot>(_availableSpots);
 			for (int i = 0; i < _availableSpots.Count; i++)
 			{
 				Debug.Log("AVAILABLE SPOT: " + _availableSpots[i].gameObject.name);
@@ -180,13 +180,13 @@ public class SpiderwebBattleBackground : BackgroundAct
 					// deactivate collider because of tutorial implementation
 					_availableSpots[i].GetComponent<Collider2D>().enabled = false;
 
-					callout.Remove(_availableSpots[i]);
+					remainingSpots.Remove(_availableSpots[i]);
 					// place on spot
 					_spawnedAnimals.Add(animalForSpot);
 				}
 			}
 			_availableSpots.Clear();
-			_availableSpots = new List<SpiderBattleSpot>(callout);
+			_availableSpots = new List<SpiderBattleSpot>(remainingSpots);
 
 		}
 		else
@@ -258,7 +258,7 @@ public class SpiderwebBattleBackground : BackgroundAct
 		{
 			_counterObject.SetActive(false);
 		}
-		ResetCounter();
+		ResetAttackPower();
 	}
 
 	public void IncrementCounter()
@@ -563,7 +563,7 @@ public class SpiderwebBattleBackground : BackgroundAct
 		ApplyDamage();
 	}
 
-	private void ResetCounter()
+	private void ResetAttackPower()
 	{
 		_allAttackPower = 0;
 	}
@@ -766,17 +766,17 @@ public class SpiderwebBattleBackground : BackgroundAct
 		// coroutine running.
 		while (!completed)
 		{
-			bool completedCount = true;
+			bool allVisited = true;
 			foreach (SpiderBattleSpot _spot in _battleSpots)
 			{
 				if (!_spot.Visited)
 				{
-					completedCount = false;
+					allVisited = false;
 					break;
 				}
 			}
 
-			if (completedCount)
+			if (allVisited)
 			{
 				completed = true;
 			}
